@@ -1,0 +1,234 @@
+using ObsaLor.Models;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace ObsaLor.Services
+{
+    public class CariDB
+    {
+        /// <summary>
+        /// Captured when the instance is created, so the base address must already be set in
+        /// General.
+        /// </summary>
+        private string Url = General.WebApiAdress + "Api/Cari/";
+
+        private HttpClient Client()
+        {
+            var client = new HttpClient();
+            client.DefaultRequestHeaders.Add("Accept", "application/json");
+            return client;
+        }
+
+        /// <summary>
+        /// Any failure, including a null deger, returns an empty list.
+        /// </summary>
+        public async Task<IEnumerable<Cari>> List()
+        {
+            try
+            {
+                var client = Client();
+
+                var json = await client.GetStringAsync(Url + "List");
+                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return JsonConvert.DeserializeObject<IEnumerable<Cari>>(res.deger.ToString());
+            }
+            catch (Exception)
+            {
+                List<Cari> Liste = new List<Cari>();
+                return Liste;
+            }
+        }
+
+        /// <summary>
+        /// Returns deger[0]; an empty result throws inside the try and becomes a blank Cari, and
+        /// only the server message in General.BringMesaj tells the two cases apart.
+        /// </summary>
+        public async Task<Cari> Bring(int Id)
+        {
+            try
+            {
+                var client = Client();
+
+                var json = await client.GetStringAsync(Url + "Bring/" + Id);
+                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                // The message is stored but the method does not stop, so a later success leaves an
+                // old BringMesaj in place unless the caller clears it.
+                if (retval.sonuc == false)
+                    General.BringMesaj = retval.mesaj;
+                List<Cari> deger = new List<Cari>(JsonConvert.DeserializeObject<IEnumerable<Cari>>(retval.deger.ToString()));
+                return deger[0];
+            }
+            catch (Exception)
+            {
+                Cari deger = new Cari();
+                return deger;
+            }
+        }
+
+        /// <summary>
+        /// Delete is a GET request; any transport or parse error is packed into an ApiRetval with
+        /// sonuc false and the exception text.
+        /// </summary>
+        public async Task<ApiRetval> Delete(int Id)
+        {
+            try
+            {
+                var client = Client();
+
+                var json = await client.GetStringAsync(Url + "Delete/" + Id);
+                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return res;
+            }
+            catch (Exception ex)
+            {
+                var res = new ApiRetval();
+                res.deger = "";
+                res.sonuc = false;
+                res.mesaj = ex.ToString();
+                return res;
+            }
+        }
+
+        /// <summary>
+        /// The Cari object itself is the filter; the response status is ignored and a body that
+        /// cannot be parsed gives an empty list.
+        /// </summary>
+        public async Task<IEnumerable<Cari>> Search(Cari cari)
+        {
+            HttpResponseMessage result;
+
+            try
+            {
+                var client = Client();
+                var json = await (result = await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(cari), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+
+                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return JsonConvert.DeserializeObject<IEnumerable<Cari>>(retval.deger.ToString());
+            }
+            catch (Exception)
+            {
+                return new List<Cari>();
+            }
+        }
+
+        /// <summary>
+        /// Returns the server's ApiRetval unchanged; the local fallback fills all three fields so
+        /// callers can read mesaj without a null check on deger.
+        /// </summary>
+        public async Task<ApiRetval> Save(Cari cari)
+        {
+            HttpResponseMessage result;
+
+            try
+            {
+                var client = Client();
+                var json = await (result = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(cari), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+
+                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return retval;
+            }
+            catch (Exception ex)
+            {
+                var res = new ApiRetval();
+                res.deger = "";
+                res.sonuc = false;
+                res.mesaj = ex.ToString();
+                return res;
+            }
+        }
+
+        /// <summary>
+        /// Country list; an empty list stands for failure.
+        /// </summary>
+        public async Task<List<Ulkeler>> Ulkeler()
+        {
+            try
+            {
+                var client = Client();
+
+                var json = await client.GetStringAsync(Url + "Ulkeler");
+                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                List<Ulkeler> deger = new List<Ulkeler>(JsonConvert.DeserializeObject<IEnumerable<Ulkeler>>(retval.deger.ToString()));
+                return deger;
+            }
+            catch (Exception)
+            {
+                List<Ulkeler> deger = new List<Ulkeler>();
+                return deger;
+            }
+        }
+
+        /// <summary>
+        /// City list fetched with no parameter; an empty list stands for failure.
+        /// </summary>
+        public async Task<List<Sehirler>> Sehirler()
+        {
+            try
+            {
+                var client = Client();
+
+                var json = await client.GetStringAsync(Url + "Sehirler");
+                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                List<Sehirler> deger = new List<Sehirler>(JsonConvert.DeserializeObject<IEnumerable<Sehirler>>(retval.deger.ToString()));
+                return deger;
+            }
+            catch (Exception)
+            {
+                List<Sehirler> liste = new List<Sehirler>();
+                return liste;
+            }
+        }
+
+        /// <summary>
+        /// Statement lines for one account id; an empty list means either no lines or a failed
+        /// call.
+        /// </summary>
+        public async Task<List<CariEkstre>> Ekstre(int Id)
+        {
+            try
+            {
+                var client = Client();
+
+                var json = await client.GetStringAsync(Url + "Ekstre/" + Id);
+                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                List<CariEkstre> deger = new List<CariEkstre>(JsonConvert.DeserializeObject<IEnumerable<CariEkstre>>(retval.deger.ToString()));
+                return deger;
+
+            }
+            catch (Exception)
+            {
+                List<CariEkstre> liste = new List<CariEkstre>();
+                return liste;
+            }
+        }
+
+        /// <summary>
+        /// Asks the service to send the statement; success or failure is only known from sonuc and
+        /// mesaj.
+        /// </summary>
+        public async Task<ApiRetval> EkstreSend(int Id)
+        {
+            try
+            {
+                var client = Client();
+
+                var json = await client.GetStringAsync(Url + "EkstreSend/" + Id);
+                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return retval;
+            }
+            catch (Exception ex)
+            {
+                var res = new ApiRetval();
+                res.mesaj = ex.ToString();
+                res.sonuc = false;
+                res.deger = "";
+                return res;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,113 @@
+using ObsaLor.Models;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using ObsaLor.Models.Fatura;
+
+namespace ObsaLor.Services
+{
+    public class FaturaDB
+    {
+        private string Url = General.WebApiAdress + "Api/Fatura/";
+
+        private HttpClient Client()
+        {
+            var client = new HttpClient();
+            client.DefaultRequestHeaders.Add("Accept", "application/json");
+            return client;
+        }
+        /// <summary>
+        /// The filter is posted as JSON; any failure gives an empty list.
+        /// </summary>
+        public async Task<IEnumerable<WFMaster>> Search(WFMaster siparis)
+        {
+            HttpResponseMessage result;
+
+            try
+            {
+                var client = Client();
+                var json = await (result = await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(siparis), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return JsonConvert.DeserializeObject<IEnumerable<WFMaster>>(res.deger.ToString());
+            }
+            catch (Exception)
+            {
+                return new List<WFMaster>();
+            }
+        }
+
+        /// <summary>
+        /// Returns the whole list rather than the first item, so an empty list means either no
+        /// record or a failure.
+        /// </summary>
+        public async Task<IEnumerable<WFMaster>> Bring(int Id)
+        {
+            try
+            {
+                var client = Client();
+
+                var json = await client.GetStringAsync(Url + "Bring/" + Id);
+                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                if (retval.sonuc == false)
+                    General.BringMesaj = retval.mesaj;
+                return JsonConvert.DeserializeObject<IEnumerable<WFMaster>>(retval.deger.ToString());
+            }
+            catch (Exception)
+            {
+                List<WFMaster> deger = new List<WFMaster>();
+                return deger;
+            }
+
+        }
+
+        /// <summary>
+        /// Takes a string id and calls the FaturaSend endpoint despite the method's name.
+        /// </summary>
+        public async Task<ApiRetval> SiparisSend(string Id)
+        {
+            try
+            {
+                var client = Client();
+
+                var json = await client.GetStringAsync(Url + "FaturaSend/" + Id);
+                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return res;
+            }
+            catch (Exception ex)
+            {
+                ApiRetval res = new ApiRetval();
+                res.deger = "";
+                res.sonuc = false;
+                res.mesaj = ex.ToString();
+                return res;
+            }
+        }
+
+        /// <summary>
+        /// Failure hides the exception behind a fixed message, unlike SiparisSend.
+        /// </summary>
+        public async Task<ApiRetval> Delete(int Id)
+        {
+            var client = Client();
+
+            try
+            {
+                var json = await client.GetStringAsync(Url + "Delete/" + Id);
+                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return res;
+            }
+            catch (Exception)
+            {
+                ApiRetval res = new ApiRetval();
+                res.sonuc = false;
+                res.deger = "";
+                res.mesaj = "Web Servise erişilemedi.";
+                return res;
+            }
+        }
+
+    }
+}

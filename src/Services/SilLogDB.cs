@@ -1,0 +1,48 @@
+using ObsaLor.Models;
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using System.Text;
+
+namespace ObsaLor.Services
+{
+    /// <summary>
+    /// Writes deletion log records to the server.
+    /// </summary>
+    public class SilLogDB
+    {
+        string Url = General.WebApiAdress + "Api/SilLog/";
+
+        HttpClient Client()
+        {
+            HttpClient client = new HttpClient();
+            client.DefaultRequestHeaders.Add("Accept", "application/json"); return client;
+
+        }
+
+        /// <summary>
+        /// Errors become sonuc false with the full exception text in mesaj.
+        /// </summary>
+        public async Task<ApiRetval> Save(SilLog stk)
+        {
+            try
+            {
+                HttpClient client = Client();
+                HttpResponseMessage message = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(stk), Encoding.UTF8, "application/json"));
+                string content = await message.Content.ReadAsStringAsync();
+                ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
+                return RetVal;
+            }
+            catch (Exception ex)
+            {
+                ApiRetval rtVal = new ApiRetval();
+                rtVal.deger = "";
+                rtVal.sonuc = false;
+                rtVal.mesaj = ex.ToString();
+                return rtVal;
+            }
+
+        }
+    }
+}
