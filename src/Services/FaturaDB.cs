@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using ObsaLor.Models.Fatura;
+using static ObsaLor.Models.Fatura;
 
 namespace ObsaLor.Services
 {

@@ -1,5 +1,5 @@
 using ObsaLor.Models;
-using ObsaLor.Models.Siparis;
+using static ObsaLor.Models.Siparis;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -79,12 +79,12 @@ namespace ObsaLor.Services
         /// <summary>
         /// Like List, a failure here returns null rather than an empty sequence.
         /// </summary>
-        public async Task<IEnumerable<Stok>> Search(Stok stk)
+        public async Task<IEnumerable<Stok>> Search(Stok stk, bool CaseInsensitive = false)
         { 
         HttpClient client=Client();
             try
             {
-                HttpResponseMessage message = await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(stk), Encoding.UTF8, "application/json"));
+                HttpResponseMessage message = await client.PostAsync(Url + "Search?CaseInsensitive=" + CaseInsensitive, new StringContent(JsonConvert.SerializeObject(stk), Encoding.UTF8, "application/json"));
 
                 string content = await message.Content.ReadAsStringAsync();
                 ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);

@@ -1,6 +1,6 @@
 using ObsaLor.Models;
 using ObsaLor.Services;
-using ObsaLor.Services.General;
+using static ObsaLor.Services.General;
 using ObsaLor.Views.Customer;
 using ObsaLor.Views.Loading;
 using Rg.Plugins.Popup.Extensions;

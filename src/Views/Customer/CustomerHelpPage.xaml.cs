@@ -1,6 +1,6 @@
 using ObsaLor.Models;
 using ObsaLor.Services;
-using ObsaLor.Services.General;
+using static ObsaLor.Services.General;
 using ObsaLor.Views.Loading;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;

@@ -2,9 +2,10 @@ using System.Reflection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+[assembly: global::Xamarin.Forms.Xaml.XamlResourceIdAttribute("ObsaLor.Views.Inventory.InventoryMovementGezgin.xaml", "Views/Inventory/InventoryMovementGezgin.xaml", typeof(global::ObsaLor.Views.Inventory.InventoryMovementGezgin))]
+
 namespace ObsaLor.Views.Inventory {
     [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\Inventory\\InventoryMovementGezgin.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class InventoryMovementGezgin : global::Xamarin.Forms.ContentPage {
         
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
@@ -23,7 +24,7 @@ namespace ObsaLor.Views.Inventory {
                 __InitComponentRuntime();
                 return;
             }
-            global::Xamarin.Forms.Xaml.XamlLoader.Load(this);
+            __InitComponentRuntime();
         }
 
         private void __InitComponentRuntime() {

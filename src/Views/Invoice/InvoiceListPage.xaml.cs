@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using ObsaLor.Models.Fatura;
+using static ObsaLor.Models.Fatura;
 using ObsaLor.Services;
 using ObsaLor.Views.Loading;
 using ObsaLor.Views.Order;
-using ObsaLor.Views.Scan;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

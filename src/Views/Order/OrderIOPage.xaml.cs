@@ -1,6 +1,6 @@
 using ObsaLor.Models;
-using ObsaLor.Models.Fatura;
-using ObsaLor.Models.Siparis;
+using static ObsaLor.Models.Fatura;
+using static ObsaLor.Models.Siparis;
 using ObsaLor.Services;
 using ObsaLor.Views.Loading;
 using Rg.Plugins.Popup.Extensions;

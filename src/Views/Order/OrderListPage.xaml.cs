@@ -5,7 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;
 using ObsaLor.Models;
-using ObsaLor.Models.Siparis;
+using static ObsaLor.Models.Siparis;
 using ObsaLor.Services;
 using ObsaLor.Views.Loading;
 
