@@ -12,6 +12,10 @@ namespace ObsaLor.Services
         /// service object is created.
         /// </summary>
         public static string WebApiAdress { get; set; }
+        /// <summary>
+        /// The server that demo mode signs in to.
+        /// </summary>
+        public static string DemoWebApiAdress { get; set; } = "http://203.0.113.10:1881/";
         public static string PDA { get; set; }
         public static List<Sepet> SepetList { get; set; }
         public static List<Doviz> DovizList { get; set; }

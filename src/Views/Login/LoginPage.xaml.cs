@@ -56,7 +56,7 @@ namespace ObsaLor.Views.Login
                     deger = yazi;
                 }
 
-                General.WebApiAdress = "http://203.0.113.10:1881/";
+                General.WebApiAdress = General.DemoWebApiAdress;
 
             }
             catch (Exception)
@@ -111,7 +111,7 @@ namespace ObsaLor.Views.Login
                     deger = yazi;
                 }
 
-                General.WebApiAdress = "http://203.0.113.10:1881/";
+                General.WebApiAdress = General.DemoWebApiAdress;
 
             }
             catch (Exception)

@@ -1,7 +1,10 @@
 using ObsaLor.Views.Bank;
 using ObsaLor.Views.Cash;
+using ObsaLor.Views.Check;
 using ObsaLor.Views.Customer;
 using ObsaLor.Views.Inventory;
+using ObsaLor.Views.Invoice;
+using ObsaLor.Views.Order;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -63,7 +66,13 @@ namespace ObsaLor.Views.Main
                     new MainPageMenuItem { Id = 1, Title = "Stok Kartları", IconSource = "stok.png", TargetType=typeof(InventoryPage) },
                     new MainPageMenuItem { Id = 2, Title = "Cari Kartları", IconSource = "cari.png", TargetType=typeof(CustomerPage) },
                     new MainPageMenuItem { Id = 3, Title = "Kasa İşlemleri", IconSource = "kasa.png", TargetType=typeof(CashPage) },
-                    new MainPageMenuItem { Id = 4, Title = "Banka İşlemleri", IconSource = "banka.png", TargetType=typeof(BankPage) }
+                    new MainPageMenuItem { Id = 4, Title = "Banka İşlemleri", IconSource = "banka.png", TargetType=typeof(BankPage) },
+                    new MainPageMenuItem { Id = 5, Title = "Çek İşlemleri", IconSource = "cek.png", TargetType=typeof(CheckListPage) },
+                    new MainPageMenuItem { Id = 6, Title = "Ürün Gezgini", IconSource = "gezgin.png", TargetType=typeof(InventoryListPage) },
+                    new MainPageMenuItem { Id = 7, Title = "Stok Gezgini", IconSource = "gezgin.png", TargetType=typeof(InventoryMovementGezgin) },
+                    new MainPageMenuItem { Id = 8, Title = "Alışveriş Sepeti", IconSource = "sepet.png", TargetType=typeof(OrderPage) },
+                    new MainPageMenuItem { Id = 9, Title = "Sipariş Listesi", IconSource = "siparis.png", TargetType=typeof(OrderListPage) },
+                    new MainPageMenuItem { Id = 10, Title = "Fatura Listesi", IconSource = "fatura.png", TargetType=typeof(InvoiceListPage) }
                 });
             }
             #region INotifyPropertyChanged Implementation
