@@ -218,8 +218,8 @@ namespace ObsaLor.Views.Login
 
                     General.SepetList = new List<Models.Sepet>();
                     SepetDB SepetManager = new SepetDB();
-                    var ss = await SepetManager.Bring(General.PDA);
                     General.PDA = General.KUL.Id + "-" + General.KUL.Ad;
+                    var ss = await SepetManager.Bring(General.PDA);
                     General.SepetList.Clear();
                     foreach (Sepet item in ss)
                     {
