@@ -28,6 +28,8 @@ namespace Xamarin.Forms
         public static void Init(Activity activity, Bundle bundle)
         {
             Context = activity;
+            // The app's own folder, which a phone always has.
+            Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
             Device.PlatformServices = new PlatformServices();
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
