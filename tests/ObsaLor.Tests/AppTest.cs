@@ -110,6 +110,16 @@ namespace ObsaLor.Tests
             ((IMenuItemController)cell.ContextActions.First(m => m.Text == action)).Activate();
         });
 
+        /// <summary>Taps the page's only button, the customer button, and picks the first hit of the search in CustomerHelpPage.</summary>
+        protected void PickCustomer(Page page, string search)
+        {
+            Tap(App.Run(() => Find<Button>(page).Single()));
+            var help = Popup<Views.Customer.CustomerHelpPage>();
+            Search(help, "scbAra", search);
+            Until(() => Rows<Models.Cari>(help, "lstCariler").Length > 0);
+            TapRow(help, "lstCariler", Rows<Models.Cari>(help, "lstCariler")[0]);
+        }
+
         protected static T[] Find<T>(Element element) where T : Element =>
             ((IElementController)element).LogicalChildren.SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(Find<T>(c))).ToArray();
 
