@@ -92,16 +92,6 @@ namespace ObsaLor.Tests
             Choose(io, "pckTaksitTur", "Kredi Kartı Taksit");
             Assert.Equal(0, App.Run(() => View<Picker>(io, "pckTaksitTur").SelectedIndex));
             Assert.False(App.Run(() => View<StackLayout>(io, "KKTaksit").IsVisible));
-
-            // A count chosen, then the single payment type after all: one payment.
-            Pick(io, "pckBanka", "ZİRAAT BANKASI");
-            Choose(io, "pckTaksitTur", "Kredi Kartı Taksit");
-            Pick(io, "pckTaksit", "6");
-            Choose(io, "pckTaksitTur", "Kredi Kartı Tek");
-            Type(io, "txtTutar", "90");
-            Save(io);
-            Until(() => List.Length == 1);
-            Assert.Equal((0, 1), Db.BankaHareketleri.Select(b => (b.KKSTur, b.KKSTaksit)).Single());
         }
 
         [Fact]

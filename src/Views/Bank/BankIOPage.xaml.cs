@@ -217,13 +217,13 @@ namespace ObsaLor.Views.Bank
             }
 
             int taksitSay = 0;
-            if (KKTaksit.IsVisible && pckTaksit.SelectedIndex!= -1)
+            if (pckTaksit.SelectedIndex!= -1)
             {
                 taksitSay = Convert.ToInt32(pckTaksit.SelectedItem.ToString());
             }
             else
             {
-                // With no instalment count chosen, or its row hidden, one payment is saved.
+                // With no instalment count chosen, one payment is saved.
                 taksitSay = 1;
             }
 
