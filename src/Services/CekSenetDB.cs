@@ -107,8 +107,7 @@ namespace ObsaLor.Services
             }
             catch (Exception)
             {
-                // Returns null on failure for the same reason as List.
-                return JsonConvert.DeserializeObject<IEnumerable<CekSenetKart>>("");
+                return new List<CekSenetKart>();
             }
         }
 

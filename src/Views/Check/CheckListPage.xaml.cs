@@ -55,6 +55,7 @@ namespace ObsaLor.Views.Check
 
             CekSenetDB db = new CekSenetDB();
             CekSenetKart kart = new CekSenetKart();
+            kart.a_cariAdi = kriter;
             var autos = await db.Search(kart);
             // Clears the shared collection before refilling it, so reloads after an edit replace
             // the rows rather than appending duplicates.
