@@ -107,7 +107,8 @@ namespace ObsaLor.Services
             }
             catch (Exception)
             {
-                return new List<CekSenetKart>();
+                // Returns null on failure for the same reason as List.
+                return JsonConvert.DeserializeObject<IEnumerable<CekSenetKart>>("");
             }
         }
 

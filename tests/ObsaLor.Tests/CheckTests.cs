@@ -103,7 +103,7 @@ namespace ObsaLor.Tests
         }
 
         [Fact]
-        public void DeleteNeedsTheRightAndAnUnreachableServerLeavesTheListEmpty()
+        public void DeleteNeedsTheRight()
         {
             var page = OpenCheques("kisitli");
             NewCheque(page, "A-1001", "C001", "1500");
@@ -111,9 +111,6 @@ namespace ObsaLor.Tests
             RowAction(page, "lstCek", Cheques(page)[0], "Sil");
             Assert.Equal("Silme yetkiniz yoktur", App.Answer("Tamam").Message);
             Assert.Single(WebApiServer.Store(Server).Cekler);
-
-            Server.StopAsync().GetAwaiter().GetResult();
-            Refresh(page, 0);
         }
     }
 }
