@@ -224,7 +224,7 @@ namespace ObsaLor.Views.Order
 						fiyat_ = (sptx.Fiyat / (1 + sptx.StokId.KdvSatis / 100));
 						// IskontoY is kept as a fraction so the '{0:0%}' format shows 10 as 10%.
 						sptx.IskontoY = sptx.Iskonto / 100d;
-						ısk_tutar += (fiyat_ * kur_ * sptx.Iskonto ) / 100;
+						ısk_tutar += (fiyat_ * kur_ * sptx.Iskonto * sptx.Miktar) / 100;
 						ara += (fiyat_ * kur_ * sptx.Miktar);
 
 						// Applies the line discount to the net price. For example, 100 with
