@@ -77,7 +77,7 @@ namespace ObsaLor.Services
         }
 
         /// <summary>
-        /// Unlike List, a failure here returns an empty sequence, which the pages list as no result.
+        /// Like List, a failure here returns null rather than an empty sequence.
         /// </summary>
         public async Task<IEnumerable<Stok>> Search(Stok stk, bool CaseInsensitive = false)
         { 
@@ -92,7 +92,7 @@ namespace ObsaLor.Services
             }
             catch (Exception ex)
             {
-                return new List<Stok>();
+                return JsonConvert.DeserializeObject<IEnumerable<Stok>>("");
             }
         }
 

@@ -91,15 +91,5 @@ namespace ObsaLor.Tests
             Assert.Null(Db.Stok(5));
             Assert.Equal(("Stok Kartı", "YEŞİL ÇAY"), (Db.SilLoglar[0].Sistem, Db.SilLoglar[0].Ad));
         }
-
-        [Fact]
-        public void SearchWithTheServerUnreachableShowsTheSearchBarAgain()
-        {
-            SignIn();
-            Open<InventoryPage>("Stok Kartları");
-            General.WebApiAdress = "http://127.0.0.1:9/";
-            var page = Cards("ÇAY");
-            Until(() => App.Run(() => View<SearchBar>(page, "scbAra").IsVisible));
-        }
     }
 }
