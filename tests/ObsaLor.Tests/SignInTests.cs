@@ -102,6 +102,21 @@ namespace ObsaLor.Tests
         }
 
         [Fact]
+        public void CurrenciesThatCantBeHadAreToldAndMainPageStillShows()
+        {
+            WebApi.WebApiServer.Store(Server).Dovizler = null;
+            SaveAddress();
+            var login = On<LoginPage>();
+            Type(login, "txtKod", "admin");
+            Type(login, "txtSifre", "1234");
+            TapText(login, "Giriş");
+
+            Assert.Equal("Doviz Listesine Ulaşılamadı", App.Answer("Tamam").Message);
+            App.WaitUntil(() => Application.Current.MainPage is MainPage && Idle());
+            Assert.Empty(App.Dialogs);
+        }
+
+        [Fact]
         public void RemoteConnectionAndRememberMe()
         {
             SaveAddress();
@@ -113,6 +128,7 @@ namespace ObsaLor.Tests
             App.Run(() => View<Switch>(login, "swctBeniHatirla").IsToggled = true);
             TapText(login, "Giriş");
             App.WaitUntil(() => Application.Current.MainPage is MainPage && Idle());
+            Assert.DoesNotContain("1234", File.ReadAllText(Path.Combine(Personal, "rememberme.txt")));
 
             Restart();
             login = On<LoginPage>();

@@ -7,6 +7,7 @@ using Rg.Plugins.Popup.Services;
 using ObsaLor.Views.Loading;
 using System.Collections.Generic;
 using ObsaLor.Views.Main;
+using Xamarin.Essentials;
 
 namespace ObsaLor.Views.Login
 {
@@ -37,7 +38,9 @@ namespace ObsaLor.Views.Login
 
                 pckTur.SelectedIndex = Convert.ToInt32(arrlocal[0].ToString());
                 txtKod.Text = arrlocal[1].ToString();
-                txtSifre.Text = arrlocal[2].ToString();
+                // The password is kept in the device's secure storage; only the demo sign-in that
+                // LinksPage writes has it in the file.
+                txtSifre.Text = arrlocal[2] != "" ? arrlocal[2].ToString() : SecureStorage.GetAsync("rememberme").Result;
                 swctBeniHatirla.IsToggled = true;
             }
             catch (Exception)
@@ -228,7 +231,8 @@ namespace ObsaLor.Views.Login
                 }
                 catch (Exception)
                 {
-                    await PopupNavigation.Instance.PopAsync();
+                    // The loading popup may be closed already by an earlier failure.
+                    if (PopupNavigation.Instance.PopupStack.Count > 0) await PopupNavigation.Instance.PopAsync();
 
                     await DisplayAlert("Hata", "Sepet Bilgisine Ulaşılamadı", "Tamam");
                 }
@@ -247,7 +251,7 @@ namespace ObsaLor.Views.Login
                 }
                 catch (Exception)
                 {
-                    await PopupNavigation.Instance.PopAsync();
+                    if (PopupNavigation.Instance.PopupStack.Count > 0) await PopupNavigation.Instance.PopAsync();
 
                     await DisplayAlert("Hata", "Doviz Listesine Ulaşılamadı", "Tamam");
                 }
@@ -259,28 +263,29 @@ namespace ObsaLor.Views.Login
                         string destinationFile = System.IO.Path.Combine(path, "rememberme.txt");
                         System.IO.File.Delete(destinationFile);
 
-                        string textwrt = bagtur + "|" + user.Kod + "|" + user.Sifre;
+                        string textwrt = bagtur + "|" + user.Kod + "|";
                         using (StreamWriter sw = new StreamWriter(destinationFile, true))
                         {
                             sw.Write(textwrt);
                         }
+                        await SecureStorage.SetAsync("rememberme", user.Sifre);
 
                     }
                     else
                     {
                         string destinationFile = System.IO.Path.Combine(path, "rememberme.txt");
                         System.IO.File.Delete(destinationFile);
-
+                        SecureStorage.Remove("rememberme");
                     }
 
   
                     Application.Current.MainPage = new MainPage();
-                    await PopupNavigation.Instance.PopAsync();
+                    if (PopupNavigation.Instance.PopupStack.Count > 0) await PopupNavigation.Instance.PopAsync();
 
                 }
                 catch (Exception)
                 {
-                    await PopupNavigation.Instance.PopAsync();
+                    if (PopupNavigation.Instance.PopupStack.Count > 0) await PopupNavigation.Instance.PopAsync();
 
                     await DisplayAlert("Hata", "Sayfa Görüntülenemiyor", "Tamam");
                 }
@@ -298,6 +303,7 @@ namespace ObsaLor.Views.Login
                 string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 string destinationFile = System.IO.Path.Combine(path, "rememberme.txt");
                 System.IO.File.Delete(destinationFile);
+                SecureStorage.Remove("rememberme");
             }
         }
     }
