@@ -89,9 +89,22 @@ namespace ObsaLor.Tests
             Pick(io, "pckBanka", "İŞ BANKASI");
             Toolbar(io, "Apply.png");
             Assert.Equal("Tutar Boş Olamaz", App.Answer("Tamam").Message);
+            Type(io, "txtTutar", "on");
+            Toolbar(io, "Apply.png");
+            Assert.Equal("Tutar Bilgisi Giriniz", App.Answer("Tamam").Message);
             Choose(io, "pckTaksitTur", "Kredi Kartı Taksit");
             Assert.Equal(0, App.Run(() => View<Picker>(io, "pckTaksitTur").SelectedIndex));
             Assert.False(App.Run(() => View<StackLayout>(io, "KKTaksit").IsVisible));
+
+            // A count chosen, then the single payment chosen again: one payment is saved.
+            Pick(io, "pckBanka", "ZİRAAT BANKASI");
+            Choose(io, "pckTaksitTur", "Kredi Kartı Taksit");
+            Pick(io, "pckTaksit", "3");
+            Choose(io, "pckTaksitTur", "Kredi Kartı Tek");
+            Type(io, "txtTutar", "300");
+            Save(io);
+            Until(() => List.Length == 1);
+            Assert.Equal((0, 1), Db.BankaHareketleri.Select(b => (b.KKSTur, b.KKSTaksit)).Single());
         }
 
         [Fact]

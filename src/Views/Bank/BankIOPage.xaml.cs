@@ -125,6 +125,7 @@ namespace ObsaLor.Views.Bank
             else
             {
                 //Gelen Değerler Form'a Aktarılıyor...
+                txtIslem.Text = temp.IslemTuru;
                 pckBanka.SelectedItem = temp.BankaAdi;
                 // The account is kept as "id||name" in the label, and saving splits the id back
                 // out of it. Any other format breaks Convert.ToInt32 in btnKaydet_Clicked.
@@ -206,6 +207,12 @@ namespace ObsaLor.Views.Bank
                 await DisplayAlert("Hata", "Tutar Boş Olamaz", "Tamam");
                 return;
             }
+            double tutar;
+            if (!double.TryParse(txtTutar.Text, out tutar))
+            {
+                await DisplayAlert("Hata", "Tutar Bilgisi Giriniz", "Tamam");
+                return;
+            }
             
             //Taksit İşlemi - Veri Kaydı
             int taksitTur = 0;
@@ -242,7 +249,7 @@ namespace ObsaLor.Views.Bank
                 Aciklama = txtAck.Text,
                 KKSTaksit = taksitSay,
                 KKSTur = taksitTur,
-                Tutar = Convert.ToDouble(txtTutar.Text)
+                Tutar = tutar
             };
             BankaDB manager = new BankaDB();
             ApiRetval res = await manager.Save(bankaModel);
@@ -270,6 +277,8 @@ namespace ObsaLor.Views.Bank
             // here.
             string day = picker.SelectedItem.ToString();
             KKTaksit.IsVisible = false;
+            // A count chosen in the hidden row is not saved.
+            pckTaksit.SelectedIndex = -1;
             if (day == "Kredi Kartı Taksit")
             {
                 //Eğer Taksitli ise Gizli Tabloyu Aç
