@@ -73,6 +73,10 @@ namespace ObsaLor.Tests
             io = Enter("Ödeme", "BETA", null, "10");
             Assert.Equal("Kasa Seçiniz", App.Answer("Tamam").Message);
             Pick(io, "pckKasa", "MERKEZ KASA");
+            Type(io, "txtTutar", "");
+            Toolbar(io, "Apply.png");
+            Assert.Equal("Tutar Bilgisi Giriniz", App.Answer("Tamam").Message);
+            Type(io, "txtTutar", "10");
             Toolbar(io, "Apply.png");
             Until(() => Id(io) != "0");
             Type(io, "txtTutar", "12");

@@ -134,7 +134,12 @@ namespace ObsaLor.Views.Cash
                     await DisplayAlert("Hata", "Kasa Seçiniz", "Tamam");
                     return;
                 }
-
+                double tutar;
+                if (!double.TryParse(txtTutar.Text, out tutar))
+                {
+                    await DisplayAlert("Hata", "Tutar Bilgisi Giriniz", "Tamam");
+                    return;
+                }
 
                 LoadingPopupPage loaderPage = new LoadingPopupPage();
                 await Navigation.PushPopupAsync(loaderPage);
@@ -150,7 +155,7 @@ namespace ObsaLor.Views.Cash
                     Tarih = txtTarih.Date,
                     VadeTarihi = txtTarih.Date,
                     Aciklama = txtAck.Text,
-                    Tutar = Convert.ToDouble(txtTutar.Text)
+                    Tutar = tutar
                 };
 
                 KasaDB KasaDB = new KasaDB();
