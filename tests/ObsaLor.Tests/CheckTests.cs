@@ -77,6 +77,7 @@ namespace ObsaLor.Tests
             On<CheckListPage>();
 
             NewCheque(page, "A-1001", "C001", "1500");
+            Until(() => Cheques(page).Length == 1);
             NewCheque(page, "A-1002", "C003", "250");
             NewCheque(page, "A-1003", "C003", "75");
             Refresh(page, 2, "ÇINAR");

@@ -90,7 +90,9 @@ namespace ObsaLor.Views.Check
         }
         public void btnEkle_Clicked(object sender, System.EventArgs e)
         {
-            Navigation.PushAsync(new CheckIOPage(0));
+            CheckIOPage cwp = new CheckIOPage(0);
+            cwp.Disappearing += CashPageActive;
+            Navigation.PushAsync(cwp);
         }
 
         public void btnDuzelt_Clicked(object sender, System.EventArgs e)
