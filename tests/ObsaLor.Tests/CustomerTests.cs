@@ -60,6 +60,8 @@ namespace ObsaLor.Tests
 
             App.Run(() => page.Navigation.PopAsync());
             On<CustomerPage>();
+            // C002's stored country is none of the loaded ones: the card still loads.
+            Store.Cari(2).FaturaUlke = 0;
             Action(page, "C002", "Duzelt");
             card = On<CustomerIOPage>();
             Until(() => View<Entry>(card, "txtKod").Text == "C002");

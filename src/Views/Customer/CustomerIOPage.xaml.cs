@@ -165,13 +165,12 @@ namespace ObsaLor.Views.Customer
                 await DisplayAlert("Hata", "İstenilen kayıt bulunamadı", "Tamam");
                 return;
             }
-            // This expects the stored country id to exist in the loaded list; with no match, x[0]
-            // throws.
+            // A stored country id that is not in the loaded list leaves the country shown as it is.
             var x = new List<Ulkeler>(ulkeler.Where(grp => grp.a_id == cari.FaturaUlke));
             // Setting the country raises pckUlke_SelectedIndexChange, which rebuilds the city list
             // for that country; the city is therefore selected last, after the list matches the
             // loaded country.
-            pckUlke.SelectedItem = x[0].a_adi;
+            if (x.Count > 0) pckUlke.SelectedItem = x[0].a_adi;
             txtId.Text = cari.Id.ToString();
             txtAdi.Text = cari.Adi;
             txtKod.Text = cari.Kod;
