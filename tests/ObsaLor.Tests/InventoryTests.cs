@@ -63,6 +63,8 @@ namespace ObsaLor.Tests
             App.Run(() => io.Navigation.PopAsync());
             page = Cards("ÇAY");
             Until(() => Cards(page).Length == 2);
+            // ST001 was saved with no purchase currency.
+            Db.Stok(1).AFiyatKurId = 0;
             io = Edit(page, "ST001");
             // The four group levels come back, each filled from the one above.
             Until(() => App.Run(() => View<Picker>(io, "pckGrup4").SelectedItem) is "SİYAH ÇAY");

@@ -230,16 +230,18 @@ namespace ObsaLor.Views.Inventory
             txtAdi.Text = stk.Adi;
             txtKod.Text = stk.Kod;
             txtBarkod.Text = stk.Barkod;
-            txtFytAl.Text = stk.FytAlis.ToString("N2");
-            txtFytSat.Text = stk.FytSatis.ToString("N2");
-            txtKdvAl.Text = stk.KdvAlis.ToString("N2");
-            txtKdvSat.Text = stk.KdvSatis.ToString("N2");
-            // Quantities are display-only here. Save reads them back from these N2-formatted
-            // labels. For example, 1234.5 is shown as "1,234.50" under an en-US culture and parsed
-            // back with the same current culture.
-            lblCikan.Text = stk.MiktarC.ToString("N2");
-            lblGiren.Text = stk.MiktarG.ToString("N2");
-            lblKalan.Text = stk.MiktarK.ToString("N2");
+            // Prices, rates and quantities show at least two decimals and every further one, so
+            // saving reads back the whole value.
+            txtFytAl.Text = stk.FytAlis.ToString("#,0.00##########");
+            txtFytSat.Text = stk.FytSatis.ToString("#,0.00##########");
+            txtKdvAl.Text = stk.KdvAlis.ToString("#,0.00##########");
+            txtKdvSat.Text = stk.KdvSatis.ToString("#,0.00##########");
+            // Quantities are display-only here. Save reads them back from these labels. For
+            // example, 1234.5 is shown as "1,234.50" and 2.125 as "2.125" under an en-US culture
+            // and parsed back with the same current culture.
+            lblCikan.Text = stk.MiktarC.ToString("#,0.00##########");
+            lblGiren.Text = stk.MiktarG.ToString("#,0.00##########");
+            lblKalan.Text = stk.MiktarK.ToString("#,0.00##########");
 
             pckTur.SelectedItem = stk.Tur;
             pckBirim.SelectedItem = stk.Birim;
@@ -252,12 +254,13 @@ namespace ObsaLor.Views.Inventory
             pckGrup4.SelectedItem = stk.Grup4;
             List<Doviz> dvz = new List<Doviz>();
             // Maps the stored currency Id back to its code for display. The first match in
-            // General.DovizList is used.
+            // General.DovizList is used; an Id with no match (0 when none was chosen) leaves the
+            // picker empty.
             dvz = General.DovizList.Where(grp =>grp.Id== stk.AFiyatKurId).ToList();
-            pckAFKurId.SelectedItem = dvz[0].Kod;
+            if (dvz.Count > 0) pckAFKurId.SelectedItem = dvz[0].Kod;
             dvz = new List<Doviz>();
             dvz = General.DovizList.Where(grp => grp.Id == stk.SFiyatKurId).ToList();
-            pckSFKurId.SelectedItem = dvz[0].Kod;
+            if (dvz.Count > 0) pckSFKurId.SelectedItem = dvz[0].Kod;
         }
 
         async void btnKaydet_Clicked(object sender, EventArgs e)
