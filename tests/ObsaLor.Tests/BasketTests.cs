@@ -53,6 +53,8 @@ namespace ObsaLor.Tests
         {
             SignIn();
             Belge(null, 0, (2, 1));
+            // ST001 was saved with no sale currency.
+            Db.Stok(1).SFiyatKurId = 0;
             var sepet = Open<OrderPage>("Alışveriş Sepeti");
             Until(() => Lines(sepet).Length == 1);
             TapText(sepet, "Temizle");
@@ -77,9 +79,21 @@ namespace ObsaLor.Tests
             Until(() => Rows<Cari>(cariler, "lstCariler").Length == 1);
             TapRow(cariler, "lstCariler", Rows<Cari>(cariler, "lstCariler")[0]);
             Until(() => Text(sepet, "txtCariHesap") == "1 || ALFA GIDA SANAYİ LTD. ŞTİ.");
+            // A line's popup closed while the basket still reloads: the buttons work on.
+            lock (Db)
+            {
+                TapRow(sepet, "lstStoklar", Lines(sepet)[0]);
+                Popup<InventoryListIOPage>();
+                App.Run(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());
+                TapText(sepet, "Fatura Oluştur");
+                Assert.Equal("Tüm Sepeti Faturalandırmak İstiyormusunuz?", App.Answer("Hayır").Message);
+            }
 
             TapRow(sepet, "lstStoklar", Lines(sepet)[0]);
             var satir = Popup<InventoryListIOPage>();
+            Type(satir, "txtSMiktar", "");
+            App.Run(() => View<Entry>(satir, "txtSMiktar").SendCompleted());
+            Assert.Equal("Hata", App.Answer("Tamam").Title);
             Type(satir, "txtSMiktar", "2");
             Type(satir, "txtIskonto", "10");
             Tap(satir, "btnSec2");

@@ -47,7 +47,8 @@ namespace ObsaLor.Views.Inventory
 
         private void TxtSMiktar_Completed(object sender, EventArgs e)
         {
-            if (Convert.ToDouble(txtSMiktar.Text) < 0)
+            // Text that is not a number is left for the save to report.
+            if (double.TryParse(txtSMiktar.Text, out double miktar) && miktar < 0)
             {
                 txtSMiktar.Text = "0";
             }
@@ -56,12 +57,12 @@ namespace ObsaLor.Views.Inventory
 
         private void TxtIskonto_Completed(object sender, EventArgs e)
         {
-            if (Convert.ToDouble(txtIskonto.Text) < 0)
+            if (double.TryParse(txtIskonto.Text, out double iskonto) && iskonto < 0)
             {
                 txtIskonto.Text = "0";
             }
             // A discount over 100 is reset to 0, not capped at 100.
-            if (Convert.ToDouble(txtIskonto.Text) > 100)
+            if (iskonto > 100)
             {
                 txtIskonto.Text = "0";
             }
@@ -70,7 +71,7 @@ namespace ObsaLor.Views.Inventory
 
         private void TxtFiyat2_Completed(object sender, EventArgs e)
         {
-            if (Convert.ToDouble(txtFiyat2.Text) < 0)
+            if (double.TryParse(txtFiyat2.Text, out double fiyat) && fiyat < 0)
             {
                 txtFiyat2.Text = "0";
             }
@@ -98,9 +99,9 @@ namespace ObsaLor.Views.Inventory
                 // added. For example, 100 at 18 gives 100 + 100 * 18 / 100 = 118.
                 Tutar = stk.FytSatis + (stk.FytSatis) * stk.KdvSatis / 100;
             }
-            // selList[0] throws if no currency in General.DovizList matches SFiyatKurId.
+            // No currency code is shown if none in General.DovizList matches SFiyatKurId.
             List<Doviz> selList = new List<Doviz>(General.DovizList.Where(grp => grp.Id == stk.SFiyatKurId));
-            txtFiyat.Text = Tutar.ToString("N2") + " " + selList[0].Kod;
+            txtFiyat.Text = Tutar.ToString("N2") + " " + selList.FirstOrDefault()?.Kod;
             txtMiktar.Text = stk.MiktarK.ToString("N2") + " " + stk.Birim;
             // The factory can be called more than once, so each call builds a fresh stream over
             // the stored bytes.
@@ -114,7 +115,10 @@ namespace ObsaLor.Views.Inventory
         private async void btnSec_Clicked(object sender, EventArgs e)
         {
             if (btnSec.Text == "Haber Ver")
-                await Navigation.PopPopupAsync(); ;
+            {
+                await Navigation.PopPopupAsync();
+                return;
+            }
 
             Sepet spt = new Sepet();
             spt.Sira = 0;

@@ -178,10 +178,11 @@ namespace ObsaLor.Views.Order
 		private async void LoadData()
 		{
 			// Other handlers read SepetList[0]. They are reachable only while the list and totals
-			// are visible, which happens only when this list is non-empty.
-			General.SepetList = new List<Sepet>();
+			// are visible, which happens only when this list is non-empty; while the server is
+			// asked, the list keeps the lines shown.
 			SepetDB sdb = new SepetDB();
 			IEnumerable<Sepet> sepetler = await sdb.Bring(General.PDA);
+			General.SepetList = new List<Sepet>();
 
 			General.SepetList.Clear();
 			foreach (Sepet spt in sepetler)
@@ -210,12 +211,11 @@ namespace ObsaLor.Views.Order
 					{
 						Sepet sptx = (Sepet)General.SepetList[i];
 						// An exchange rate is looked up only while the cart has no customer;
-						// otherwise kur_ stays 1. If no currency matches, sda[0] throws, and the
-						// catch below switches to the empty-cart view.
+						// otherwise kur_ stays 1. An item with no matching currency takes 1.
 						if (General.SepetList[0].CariId == 0)
 						{
 							List<Doviz> sda = new List<Doviz>(General.DovizList.Where(grp => grp.Id == sptx.StokId.SFiyatKurId));
-							kur_ = sda[0].Kur;
+							kur_ = sda.Count > 0 ? sda[0].Kur : 1;
 						}
 
 						double fiyat_ = sptx.Fiyat;
