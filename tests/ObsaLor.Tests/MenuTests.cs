@@ -23,6 +23,12 @@ namespace ObsaLor.Tests
         public void BackKeyAsksBeforeClosing()
         {
             SignIn();
+            // On a page pushed inside the menu's page, back goes back one page.
+            Toolbar(Open<Views.Cash.CashPage>("Kasa İşlemleri"), "Tahsilat");
+            On<Views.Cash.CashIOPage>();
+            App.PressBack();
+            On<Views.Cash.CashPage>();
+            Assert.Empty(App.Dialogs);
 
             App.PressBack();
             Assert.Equal("Programı kapatmak istiyormusunuz?", App.Answer("Hayır").Message);

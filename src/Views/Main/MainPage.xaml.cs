@@ -8,11 +8,14 @@ namespace ObsaLor.Views.Main
     public partial class MainPage : MasterDetailPage
     {
         /// <summary>
-        /// Returning true always consumes the back press; the alert runs afterwards, so the app
+        /// The page shown handles the back press first, so a page pushed in the detail goes back
+        /// one page. Else returning true consumes it; the alert runs afterwards, so the app
         /// closes only after an explicit "Evet".
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
+            if (Detail.SendBackButtonPressed())
+                return true;
             Device.BeginInvokeOnMainThread(async () =>
             {
                 var answer = await DisplayAlert("Dikkat", "Programı kapatmak istiyormusunuz?", "Evet", "Hayır");
