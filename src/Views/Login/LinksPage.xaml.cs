@@ -15,8 +15,8 @@ namespace ObsaLor.Views.Login
             InitializeComponent();
             // Reset before reading so the switch is on only when demo.txt opens.
             swctDemo.IsToggled = false;
-            // A missing or unreadable con.txt or conn.txt jumps straight to the alert. Later files
-            // are then not read, so the switch stays off even if demo.txt exists.
+            // A missing or unreadable con.txt or conn.txt jumps straight to the alert. The switch
+            // still shows whether demo.txt exists.
             try
             {
                 string dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -52,6 +52,7 @@ namespace ObsaLor.Views.Login
             catch (Exception)
             {
                 DisplayAlert("Hata", "Dosya Dizinine Ulaşılamadı", "Tamam");
+                swctDemo.IsToggled = File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "demo.txt"));
             }
             txtApi.Completed += TxtApi_Completed;
             txtApi2.Completed += TxtApi2_Completed;
