@@ -16,13 +16,16 @@ namespace ObsaLor.Services
         /// </summary>
         private string Url = General.WebApiAdress + "Api/Banka/";
 
+        static HttpClient client;
+
         /// <summary>
-        /// Builds a new HttpClient for every call and never disposes it; each request asks for a
+        /// One HttpClient, built at the first call, serves every call; each request asks for a
         /// JSON reply.
         /// </summary>
         private HttpClient Client()
         {
-            var client = new HttpClient();
+            if (client != null) return client;
+            client = new HttpClient();
             client.DefaultRequestHeaders.Add("Accept", "application/json");
             return client;
         }

@@ -16,9 +16,12 @@ namespace ObsaLor.Services
         /// </summary>
         private string Url = General.WebApiAdress + "Api/Cari/";
 
+        static HttpClient client;
+
         private HttpClient Client()
         {
-            var client = new HttpClient();
+            if (client != null) return client;
+            client = new HttpClient();
             client.DefaultRequestHeaders.Add("Accept", "application/json");
             return client;
         }

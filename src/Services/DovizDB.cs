@@ -14,9 +14,12 @@ namespace ObsaLor.Services
         /// </summary>
         private string Url = General.WebApiAdress + "Api/Doviz/";
 
+        static HttpClient client;
+
         private HttpClient Client()
         {
-            var client = new HttpClient();
+            if (client != null) return client;
+            client = new HttpClient();
             client.DefaultRequestHeaders.Add("Accept", "application/json");
             return client;
         }

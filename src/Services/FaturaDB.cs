@@ -13,9 +13,12 @@ namespace ObsaLor.Services
     {
         private string Url = General.WebApiAdress + "Api/Fatura/";
 
+        static HttpClient client;
+
         private HttpClient Client()
         {
-            var client = new HttpClient();
+            if (client != null) return client;
+            client = new HttpClient();
             client.DefaultRequestHeaders.Add("Accept", "application/json");
             return client;
         }

@@ -18,8 +18,8 @@ namespace ObsaLor.Services
         /// </summary>
         public async Task<ApiRetval> Login(Kullanici user)
         {
-            // A new HttpClient is created per call here, as in the other service classes.
-            HttpClient client = new HttpClient();
+            // A new HttpClient is created per call here and released when the call ends.
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Add("Accept", "application/json");
             try
             {

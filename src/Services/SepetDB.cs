@@ -17,10 +17,12 @@ namespace ObsaLor.Services
     
         string Url = General.WebApiAdress + "Api/Sepet/";
 
+        static HttpClient client;
+
         /// <summary>
-        /// One client per call, always asking for a JSON reply.
+        /// One client for every call, always asking for a JSON reply.
         /// </summary>
-        HttpClient Client() { HttpClient client = new HttpClient(); client.DefaultRequestHeaders.Add("Accept", "application/json"); return client; }
+        HttpClient Client() { if (client != null) return client; client = new HttpClient(); client.DefaultRequestHeaders.Add("Accept", "application/json"); return client; }
 
         /// <summary>
         /// Asks the server to mail the basket identified by Id; the outcome is only in sonuc and

@@ -14,9 +14,11 @@ namespace ObsaLor.Services
     {
         string Url = General.WebApiAdress + "Api/SilLog/";
 
+        static HttpClient client;
         HttpClient Client()
         {
-            HttpClient client = new HttpClient();
+            if (client != null) return client;
+            client = new HttpClient();
             client.DefaultRequestHeaders.Add("Accept", "application/json"); return client;
 
         }

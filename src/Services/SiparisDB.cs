@@ -15,9 +15,11 @@ namespace ObsaLor.Services
     public class SiparisDB
     {
         string Url = General.WebApiAdress + "Api/Siparis/";
+        static HttpClient client;
         HttpClient Client()
         {
-            HttpClient client = new HttpClient();
+            if (client != null) return client;
+            client = new HttpClient();
             client.DefaultRequestHeaders.Add("Accept", "application/json"); return client;
         }
 
