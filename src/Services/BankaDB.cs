@@ -53,8 +53,7 @@ namespace ObsaLor.Services
             }
             catch (Exception)
             {
-                Banka deger = new Banka();
-                return deger;
+                return new Banka();
             }
         }
 
@@ -73,8 +72,7 @@ namespace ObsaLor.Services
             }
             catch (Exception)
             {
-                List<Banka> Liste = new List<Banka>();
-                return Liste;
+                return new List<Banka>();
             }
         }
 
@@ -82,14 +80,12 @@ namespace ObsaLor.Services
         /// Posts the whole Banka as the search filter in UTF-8 JSON; the HTTP status code is not
         /// checked, so only the body decides the result.
         /// </summary>
-        public async Task<IEnumerable<Banka>> Search(Banka bnk)
+        public async Task<IEnumerable<Banka>> Search(Banka banka)
         {
-            HttpResponseMessage result;
-
             try
             {
                 var client = Client();
-                var json = await (result = await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(bnk), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+                var json = await (await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(banka), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
                 ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
                 return JsonConvert.DeserializeObject<IEnumerable<Banka>>(res.deger.ToString());
             }
@@ -110,8 +106,7 @@ namespace ObsaLor.Services
                 var client = Client();
 
                 var json = await client.GetStringAsync(Url + "Delete/" + Id);
-                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return res;
+                return JsonConvert.DeserializeObject<ApiRetval>(json);
             }
             catch (Exception r)
             {
@@ -127,16 +122,13 @@ namespace ObsaLor.Services
         /// A non-success status whose body still parses as ApiRetval is returned as it is; only
         /// exceptions produce the local failure result.
         /// </summary>
-        public async Task<ApiRetval> Save(Banka stk)
+        public async Task<ApiRetval> Save(Banka banka)
         {
-            HttpResponseMessage result;
-
             try
             {
                 var client = Client();
-                var json = await (result = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(stk), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
-                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return res;
+                var json = await (await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(banka), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+                return JsonConvert.DeserializeObject<ApiRetval>(json);
             }
             catch (Exception ex)
             {
@@ -159,13 +151,11 @@ namespace ObsaLor.Services
 
                 var json = await client.GetStringAsync(Url + "BankaList");
                 ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
-                List<Bankalar> deger = new List<Bankalar>(JsonConvert.DeserializeObject<IEnumerable<Bankalar>>(retval.deger.ToString()));
-                return deger;
+                return new List<Bankalar>(JsonConvert.DeserializeObject<IEnumerable<Bankalar>>(retval.deger.ToString()));
             }
             catch (Exception)
             {
-                List<Bankalar> deger = new List<Bankalar>();
-                return deger;
+                return new List<Bankalar>();
             }
         }
 
@@ -180,13 +170,11 @@ namespace ObsaLor.Services
 
                 var json = await client.GetStringAsync(Url + "BankaTaksitList");
                 ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
-                List<BankaTaksit> deger = new List<BankaTaksit>(JsonConvert.DeserializeObject<IEnumerable<BankaTaksit>>(retval.deger.ToString()));
-                return deger;
+                return new List<BankaTaksit>(JsonConvert.DeserializeObject<IEnumerable<BankaTaksit>>(retval.deger.ToString()));
             }
             catch (Exception)
             {
-                List<BankaTaksit> deger = new List<BankaTaksit>();
-                return deger;
+                return new List<BankaTaksit>();
             }
         }
     }

@@ -41,8 +41,7 @@ namespace ObsaLor.Services
             }
             catch (Exception)
             {
-                List<Cari> Liste = new List<Cari>();
-                return Liste;
+                return new List<Cari>();
             }
         }
 
@@ -67,8 +66,7 @@ namespace ObsaLor.Services
             }
             catch (Exception)
             {
-                Cari deger = new Cari();
-                return deger;
+                return new Cari();
             }
         }
 
@@ -83,8 +81,7 @@ namespace ObsaLor.Services
                 var client = Client();
 
                 var json = await client.GetStringAsync(Url + "Delete/" + Id);
-                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return res;
+                return JsonConvert.DeserializeObject<ApiRetval>(json);
             }
             catch (Exception ex)
             {
@@ -102,12 +99,10 @@ namespace ObsaLor.Services
         /// </summary>
         public async Task<IEnumerable<Cari>> Search(Cari cari)
         {
-            HttpResponseMessage result;
-
             try
             {
                 var client = Client();
-                var json = await (result = await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(cari), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+                var json = await (await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(cari), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 
                 ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
                 return JsonConvert.DeserializeObject<IEnumerable<Cari>>(retval.deger.ToString());
@@ -124,15 +119,12 @@ namespace ObsaLor.Services
         /// </summary>
         public async Task<ApiRetval> Save(Cari cari)
         {
-            HttpResponseMessage result;
-
             try
             {
                 var client = Client();
-                var json = await (result = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(cari), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+                var json = await (await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(cari), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 
-                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return retval;
+                return JsonConvert.DeserializeObject<ApiRetval>(json);
             }
             catch (Exception ex)
             {
@@ -155,13 +147,11 @@ namespace ObsaLor.Services
 
                 var json = await client.GetStringAsync(Url + "Ulkeler");
                 ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
-                List<Ulkeler> deger = new List<Ulkeler>(JsonConvert.DeserializeObject<IEnumerable<Ulkeler>>(retval.deger.ToString()));
-                return deger;
+                return new List<Ulkeler>(JsonConvert.DeserializeObject<IEnumerable<Ulkeler>>(retval.deger.ToString()));
             }
             catch (Exception)
             {
-                List<Ulkeler> deger = new List<Ulkeler>();
-                return deger;
+                return new List<Ulkeler>();
             }
         }
 
@@ -176,13 +166,11 @@ namespace ObsaLor.Services
 
                 var json = await client.GetStringAsync(Url + "Sehirler");
                 ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
-                List<Sehirler> deger = new List<Sehirler>(JsonConvert.DeserializeObject<IEnumerable<Sehirler>>(retval.deger.ToString()));
-                return deger;
+                return new List<Sehirler>(JsonConvert.DeserializeObject<IEnumerable<Sehirler>>(retval.deger.ToString()));
             }
             catch (Exception)
             {
-                List<Sehirler> liste = new List<Sehirler>();
-                return liste;
+                return new List<Sehirler>();
             }
         }
 
@@ -198,14 +186,12 @@ namespace ObsaLor.Services
 
                 var json = await client.GetStringAsync(Url + "Ekstre/" + Id);
                 ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
-                List<CariEkstre> deger = new List<CariEkstre>(JsonConvert.DeserializeObject<IEnumerable<CariEkstre>>(retval.deger.ToString()));
-                return deger;
+                return new List<CariEkstre>(JsonConvert.DeserializeObject<IEnumerable<CariEkstre>>(retval.deger.ToString()));
 
             }
             catch (Exception)
             {
-                List<CariEkstre> liste = new List<CariEkstre>();
-                return liste;
+                return new List<CariEkstre>();
             }
         }
 
@@ -220,8 +206,7 @@ namespace ObsaLor.Services
                 var client = Client();
 
                 var json = await client.GetStringAsync(Url + "EkstreSend/" + Id);
-                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return retval;
+                return JsonConvert.DeserializeObject<ApiRetval>(json);
             }
             catch (Exception ex)
             {

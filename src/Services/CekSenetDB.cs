@@ -37,8 +37,8 @@ namespace ObsaLor.Services
             {
 
                 var json = await client.GetStringAsync(Url + "List");
-                ApiRetval deger = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return JsonConvert.DeserializeObject<IEnumerable<CekSenetKart>>(deger.deger.ToString());
+                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return JsonConvert.DeserializeObject<IEnumerable<CekSenetKart>>(retval.deger.ToString());
 
             }
             catch (Exception)
@@ -69,8 +69,7 @@ namespace ObsaLor.Services
             }
             catch (Exception)
             {
-                CekSenetKart deger = new CekSenetKart();
-                return deger;
+                return new CekSenetKart();
             }
         }
 
@@ -81,8 +80,7 @@ namespace ObsaLor.Services
             try
             {
                 var json = await client.GetStringAsync(Url + "Delete/" + Id);
-                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return res;
+                return JsonConvert.DeserializeObject<ApiRetval>(json);
             }
             catch (Exception)
             {
@@ -95,17 +93,16 @@ namespace ObsaLor.Services
             }
         }
 
-        public async Task<IEnumerable<CekSenetKart>> Search(CekSenetKart stk)
+        public async Task<IEnumerable<CekSenetKart>> Search(CekSenetKart kart)
         {
-            HttpResponseMessage result;
             var client = Client();
 
             try
             {
-                var json = await (result = await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(stk), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+                var json = await (await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(kart), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 
-                ApiRetval deger = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return JsonConvert.DeserializeObject<IEnumerable<CekSenetKart>>(deger.deger.ToString());
+                ApiRetval retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return JsonConvert.DeserializeObject<IEnumerable<CekSenetKart>>(retval.deger.ToString());
 
             }
             catch (Exception)
@@ -115,17 +112,14 @@ namespace ObsaLor.Services
             }
         }
 
-        public async Task<ApiRetval> Save(CekSenetKart stk)
+        public async Task<ApiRetval> Save(CekSenetKart kart)
         {
             var client = Client();
-            HttpResponseMessage result;
-
             try
             {
-                var json = await (result = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(stk), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+                var json = await (await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(kart), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
 
-                ApiRetval deger = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return deger;
+                return JsonConvert.DeserializeObject<ApiRetval>(json);
 
             }
             catch (Exception)

@@ -32,8 +32,8 @@ namespace ObsaLor.Services
             {
                 var json = await client.GetStringAsync(Url + "List");
 
-                var deger = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return JsonConvert.DeserializeObject<IEnumerable<Doviz>>(deger.deger.ToString());
+                var retval = JsonConvert.DeserializeObject<ApiRetval>(json);
+                return JsonConvert.DeserializeObject<IEnumerable<Doviz>>(retval.deger.ToString());
             }
             catch (Exception)
             {

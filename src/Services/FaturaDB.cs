@@ -25,14 +25,12 @@ namespace ObsaLor.Services
         /// <summary>
         /// The filter is posted as JSON; any failure gives an empty list.
         /// </summary>
-        public async Task<IEnumerable<WFMaster>> Search(WFMaster siparis)
+        public async Task<IEnumerable<WFMaster>> Search(WFMaster fatura)
         {
-            HttpResponseMessage result;
-
             try
             {
                 var client = Client();
-                var json = await (result = await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(siparis), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+                var json = await (await client.PostAsync(Url + "Search", new StringContent(JsonConvert.SerializeObject(fatura), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
                 ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
                 return JsonConvert.DeserializeObject<IEnumerable<WFMaster>>(res.deger.ToString());
             }
@@ -60,24 +58,22 @@ namespace ObsaLor.Services
             }
             catch (Exception)
             {
-                List<WFMaster> deger = new List<WFMaster>();
-                return deger;
+                return new List<WFMaster>();
             }
 
         }
 
         /// <summary>
-        /// Takes a string id and calls the FaturaSend endpoint despite the method's name.
+        /// Takes a string id and asks the server to send the invoice.
         /// </summary>
-        public async Task<ApiRetval> SiparisSend(string Id)
+        public async Task<ApiRetval> FaturaSend(string Id)
         {
             try
             {
                 var client = Client();
 
                 var json = await client.GetStringAsync(Url + "FaturaSend/" + Id);
-                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return res;
+                return JsonConvert.DeserializeObject<ApiRetval>(json);
             }
             catch (Exception ex)
             {
@@ -90,7 +86,7 @@ namespace ObsaLor.Services
         }
 
         /// <summary>
-        /// Failure hides the exception behind a fixed message, unlike SiparisSend.
+        /// Failure hides the exception behind a fixed message, unlike FaturaSend.
         /// </summary>
         public async Task<ApiRetval> Delete(int Id)
         {
@@ -99,8 +95,7 @@ namespace ObsaLor.Services
             try
             {
                 var json = await client.GetStringAsync(Url + "Delete/" + Id);
-                ApiRetval res = JsonConvert.DeserializeObject<ApiRetval>(json);
-                return res;
+                return JsonConvert.DeserializeObject<ApiRetval>(json);
             }
             catch (Exception)
             {

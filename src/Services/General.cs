@@ -37,7 +37,7 @@ namespace ObsaLor.Services
             _silLog.Saat = Convert.ToDateTime("01.01.1900 " + DateTime.Now.ToShortTimeString());
             // Throws NullReferenceException if no user is logged in.
             _silLog.UserId = General.KUL.Id;
-            var cevap = dbCls.Save(_silLog);
+            dbCls.Save(_silLog);
         }
     }
 }

@@ -44,8 +44,7 @@ namespace ObsaLor.Services
             }
             catch (Exception ex)
             {
-                Kasa kasa = new Kasa();
-                return kasa;
+                return new Kasa();
             }
         }
 
@@ -64,8 +63,7 @@ namespace ObsaLor.Services
             }
             catch (Exception ex)
             {
-                List<Kasa> sent = new List<Kasa>();
-                return sent;
+                return new List<Kasa>();
             }
         }
 
@@ -87,8 +85,7 @@ namespace ObsaLor.Services
             }
             catch (Exception ex)
             {
-                List<Kasa> sent = new List<Kasa>();
-                return sent;
+                return new List<Kasa>();
             }
         }
 
@@ -101,8 +98,7 @@ namespace ObsaLor.Services
             {
                 HttpClient client = Client();
                 string content = await client.GetStringAsync(Url + "Delete/" + Id);
-                ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {
@@ -114,15 +110,14 @@ namespace ObsaLor.Services
             }
         }
 
-        public async Task<ApiRetval> Save(Kasa stk)
+        public async Task<ApiRetval> Save(Kasa kasa)
         {
             try
             {
                 HttpClient client = Client();
-                HttpResponseMessage message = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(stk), Encoding.UTF8, "application/json"));
+                HttpResponseMessage message = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(kasa), Encoding.UTF8, "application/json"));
                 string content = await message.Content.ReadAsStringAsync();
-                        ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {
@@ -146,14 +141,11 @@ namespace ObsaLor.Services
                 HttpClient client = Client();
                 string content = await client.GetStringAsync(Url + "KasaList/" + Id);
                         ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                List<Kasalar> arrLists = new List<Kasalar>(JsonConvert.DeserializeObject<IEnumerable<Kasalar>>(RetVal.deger.ToString()));
-
-                return arrLists;
+                return new List<Kasalar>(JsonConvert.DeserializeObject<IEnumerable<Kasalar>>(RetVal.deger.ToString()));
             }
             catch (Exception ex)
             {
-                List<Kasalar> sent = new List<Kasalar>();
-                return sent;
+                return new List<Kasalar>();
             }
         }
     }

@@ -34,9 +34,7 @@ namespace ObsaLor.Services
             {
                 HttpClient client = Client();
                 string content = await client.GetStringAsync(Url + "MailSend/" + Id);
-                ApiRetval arrList = JsonConvert.DeserializeObject<ApiRetval>(content);
-
-                return arrList;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {
@@ -62,8 +60,7 @@ namespace ObsaLor.Services
             }
             catch (Exception ex)
             {
-                List<Sepet> sent = new List<Sepet>();
-                return sent;
+                return new List<Sepet>();
             }
         }
 
@@ -77,8 +74,7 @@ namespace ObsaLor.Services
             {
                 HttpClient client = Client();
                 string content = await client.GetStringAsync(Url + "Order/" + Id);
-                        ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {
@@ -96,8 +92,7 @@ namespace ObsaLor.Services
             {
                 HttpClient client = Client();
                 string content = await client.GetStringAsync(Url + "Invoice/" + Id);
-                        ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {
@@ -127,8 +122,7 @@ namespace ObsaLor.Services
             }
             catch (Exception ex)
             {
-                List<Sepet> sent = new List<Sepet>();
-                return sent;
+                return new List<Sepet>();
             }
         }
 
@@ -138,8 +132,7 @@ namespace ObsaLor.Services
             {
                 HttpClient client = Client();
                 string content = await client.GetStringAsync(Url + "Delete/" + Id);
-                        ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {
@@ -161,8 +154,7 @@ namespace ObsaLor.Services
             {
                 HttpClient client = Client();
                 string content = await client.GetStringAsync(Url + "Clean/" + Id);
-                        ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {
@@ -177,15 +169,14 @@ namespace ObsaLor.Services
         /// <summary>
         /// Posts the basket line as JSON; the status code is not inspected, only the parsed body.
         /// </summary>
-        public async Task<ApiRetval> Save(Sepet cari)
+        public async Task<ApiRetval> Save(Sepet sepet)
         {
             try
             {
                 HttpClient client = Client();
-                HttpResponseMessage message = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(cari), Encoding.UTF8, "application/json"));
+                HttpResponseMessage message = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(sepet), Encoding.UTF8, "application/json"));
                 string content = await message.Content.ReadAsStringAsync();
-                        ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {
@@ -208,8 +199,7 @@ namespace ObsaLor.Services
             {
                 HttpClient client = Client();
                 string content = await client.GetStringAsync(Url + "Customer/" + cari);
-                        ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {

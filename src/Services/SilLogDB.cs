@@ -26,15 +26,14 @@ namespace ObsaLor.Services
         /// <summary>
         /// Errors become sonuc false with the full exception text in mesaj.
         /// </summary>
-        public async Task<ApiRetval> Save(SilLog stk)
+        public async Task<ApiRetval> Save(SilLog silLog)
         {
             try
             {
                 HttpClient client = Client();
-                HttpResponseMessage message = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(stk), Encoding.UTF8, "application/json"));
+                HttpResponseMessage message = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(silLog), Encoding.UTF8, "application/json"));
                 string content = await message.Content.ReadAsStringAsync();
-                ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {

@@ -39,8 +39,7 @@ namespace ObsaLor.Services
             }
             catch (Exception ex)
             {
-                List<WSMaster> sent = new List<WSMaster>();
-                return sent;
+                return new List<WSMaster>();
             }
         }
 
@@ -60,8 +59,7 @@ namespace ObsaLor.Services
             }
             catch (Exception ex)
             {
-                List<WSMaster> sent = new List<WSMaster>();
-                return sent;
+                return new List<WSMaster>();
             }
         }
 
@@ -75,8 +73,7 @@ namespace ObsaLor.Services
             try
             {
                 string content = await client.GetStringAsync(Url + "Delete/" + Id);
-                ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {

@@ -53,8 +53,7 @@ namespace ObsaLor.Services
             }
             catch (Exception ex)
             {
-                Stok stk = new Stok();
-                return stk;
+                return new Stok();
             }
         }
 
@@ -64,8 +63,7 @@ namespace ObsaLor.Services
             try
             {
                 string content = await client.GetStringAsync(Url + "Delete/" + Id);
-                ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {
@@ -105,8 +103,7 @@ namespace ObsaLor.Services
             {
                 HttpResponseMessage message = await client.PostAsync(Url + "Save", new StringContent(JsonConvert.SerializeObject(stk), Encoding.UTF8, "application/json"));
                 string content = await message.Content.ReadAsStringAsync();
-                ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                return RetVal;
+                return JsonConvert.DeserializeObject<ApiRetval>(content);
             }
             catch (Exception ex)
             {
@@ -129,14 +126,11 @@ namespace ObsaLor.Services
             {
                 string content = await client.GetStringAsync(Url + "Birimler");
                 ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                List<Birimler> arrLists = new List<Birimler>(JsonConvert.DeserializeObject<IEnumerable<Birimler>>(RetVal.deger.ToString()));
-                
-                return arrLists;
+                return new List<Birimler>(JsonConvert.DeserializeObject<IEnumerable<Birimler>>(RetVal.deger.ToString()));
             }
             catch (Exception ex)
             {
-                List<Birimler> sent= new List<Birimler>();
-                return sent;
+                return new List<Birimler>();
             }
         }
 
@@ -151,14 +145,11 @@ namespace ObsaLor.Services
             {
                 string content = await client.GetStringAsync(Url + "Gruplar/"+Yer);
                 ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                List<Gruplar> arrLists = new List<Gruplar>(JsonConvert.DeserializeObject<IEnumerable<Gruplar>>(RetVal.deger.ToString()));
-
-                return arrLists;
+                return new List<Gruplar>(JsonConvert.DeserializeObject<IEnumerable<Gruplar>>(RetVal.deger.ToString()));
             }
             catch (Exception ex)
             {
-                List<Gruplar> sent = new List<Gruplar>();
-                return sent;
+                return new List<Gruplar>();
             }
         }
 
@@ -172,14 +163,12 @@ namespace ObsaLor.Services
             {
                 string content = await client.GetStringAsync(Url + "Ekstre/"+Id);
                 ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                List<StokEkstre> arrLists = new List<StokEkstre>(
+                return new List<StokEkstre>(
                     JsonConvert.DeserializeObject<IEnumerable<StokEkstre>>(RetVal.deger.ToString()));
-                return arrLists;
             }
             catch (Exception ex)
             {
-                List<StokEkstre> sent = new List<StokEkstre>();
-                return sent;
+                return new List<StokEkstre>();
             }
         }
 
@@ -193,14 +182,12 @@ namespace ObsaLor.Services
             {
                 string content = await client.GetStringAsync(Url + "Store/" + Id);
                 ApiRetval RetVal = JsonConvert.DeserializeObject<ApiRetval>(content);
-                List<StokStore> arrLists = new List<StokStore>(
+                return new List<StokStore>(
                     JsonConvert.DeserializeObject<IEnumerable<StokStore>>(RetVal.deger.ToString()));
-                return arrLists;
             }
             catch (Exception ex)
             {
-                List<StokStore> sent = new List<StokStore>();
-                return sent;
+                return new List<StokStore>();
             }
         }
     }
