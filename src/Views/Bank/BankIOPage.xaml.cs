@@ -113,11 +113,9 @@ namespace ObsaLor.Views.Bank
         private async void LoadData(int Idd)
         {
             BankaDB manager = new BankaDB();
-            Banka temp;
             Banka bankaModel = await manager.Bring(Idd);
-            temp = bankaModel;
 
-            if (String.IsNullOrEmpty(temp.BankaAdi))
+            if (String.IsNullOrEmpty(bankaModel.BankaAdi))
             {
                 await DisplayAlert("Hata", General.BringMesaj, "Tamam");
                 ((MainPage)Application.Current.MainPage).NavigateTo(typeof(BankPage), "Banka İşlemleri");
@@ -125,26 +123,26 @@ namespace ObsaLor.Views.Bank
             else
             {
                 //Gelen Değerler Form'a Aktarılıyor...
-                txtIslem.Text = temp.IslemTuru;
-                pckBanka.SelectedItem = temp.BankaAdi;
+                txtIslem.Text = bankaModel.IslemTuru;
+                pckBanka.SelectedItem = bankaModel.BankaAdi;
                 // The account is kept as "id||name" in the label, and saving splits the id back
                 // out of it. Any other format breaks Convert.ToInt32 in btnKaydet_Clicked.
-                txtCariHesap.Text = temp.CariId.ToString() + "||" + temp.CariAdi;
-                txtId.Text = temp.Id.ToString();
-                txtTur.Text = (temp.Tur).ToString(); ;
-                txtTarih.Date = temp.Tarih;
-                txtTutar.Text = temp.Tutar.ToString();
-                txtAck.Text = temp.Aciklama;
+                txtCariHesap.Text = bankaModel.CariId.ToString() + "||" + bankaModel.CariAdi;
+                txtId.Text = bankaModel.Id.ToString();
+                txtTur.Text = bankaModel.Tur.ToString();
+                txtTarih.Date = bankaModel.Tarih;
+                txtTutar.Text = bankaModel.Tutar.ToString();
+                txtAck.Text = bankaModel.Aciklama;
 
                 // Eğer Kredi KArtı ise Göster
                 if(Convert.ToInt32(Idd.ToString().Substring(0, 2)) == 65)
                 {
                     KKSatis.IsVisible = true;
-                    pckTaksitTur.SelectedIndex= temp.KKSTur;
+                    pckTaksitTur.SelectedIndex= bankaModel.KKSTur;
                     // Selecting by text only works if the instalment picker already holds that
                     // count. It is filled only when the instalment type is chosen, and with a bank
                     // selected.
-                    pckTaksit.SelectedItem = temp.KKSTaksit.ToString();
+                    pckTaksit.SelectedItem = bankaModel.KKSTaksit.ToString();
                 }
 
             }
@@ -174,7 +172,7 @@ namespace ObsaLor.Views.Bank
         async public void btnKaydet_Clicked(System.Object sender, System.EventArgs e)
         {
             int cari = 0;
-            int kasa = 0;
+            int banka = 0;
             if (String.IsNullOrEmpty(txtCariHesap.Text))
             {
                 await DisplayAlert("Hata", "Cari Hesap Boş Olamaz", "Tamam");
@@ -194,7 +192,7 @@ namespace ObsaLor.Views.Bank
                                                               grp.a_adi == (pckBanka.SelectedItem).ToString()));
                 // Banks are matched by display name, so with duplicate names the first match's id
                 // is used.
-                kasa = grup[0].a_id;
+                banka = grup[0].a_id;
             }
             else
             {
@@ -240,9 +238,9 @@ namespace ObsaLor.Views.Bank
 
             Banka bankaModel = new Banka
             {
-                Id = Convert.ToInt32(txtId.Text.ToString()),
-                Tur = Convert.ToInt32(txtTur.Text.ToString()),
-                BankaId = kasa,
+                Id = Convert.ToInt32(txtId.Text),
+                Tur = Convert.ToInt32(txtTur.Text),
+                BankaId = banka,
                 CariId = cari,
                 Tarih = txtTarih.Date,
                 VadeTarihi = txtTarih.Date,
@@ -265,7 +263,7 @@ namespace ObsaLor.Views.Bank
             }
             else
             {
-                await DisplayAlert("Hata", res.mesaj.ToString(), "Tamam");
+                await DisplayAlert("Hata", res.mesaj, "Tamam");
             }
 
         }
@@ -275,11 +273,11 @@ namespace ObsaLor.Views.Bank
             Picker picker = (Picker)sender;
             // SelectedItem is null when SelectedIndex is set to -1, and ToString would then throw
             // here.
-            string day = picker.SelectedItem.ToString();
+            string taksitTuru = picker.SelectedItem.ToString();
             KKTaksit.IsVisible = false;
             // A count chosen in the hidden row is not saved.
             pckTaksit.SelectedIndex = -1;
-            if (day == "Kredi Kartı Taksit")
+            if (taksitTuru == "Kredi Kartı Taksit")
             {
                 //Eğer Taksitli ise Gizli Tabloyu Aç
                 KKTaksit.IsVisible = true;

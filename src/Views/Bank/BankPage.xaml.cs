@@ -51,16 +51,16 @@ namespace ObsaLor.Views.Bank
             BankaDB _db = new BankaDB();
             Banka BankaKriter = new Banka();
             BankaKriter.CariAdi = kriter;
-            var ListBankS = await _db.Search(BankaKriter);
+            var data = await _db.Search(BankaKriter);
             ListBanka.Clear();
-            foreach (var P in ListBankS)
+            foreach (var banka in data)
             {
                 // Only rows whose branch id, as text, is in the user's branch list are shown. Rows
                 // from other branches are dropped after the search.
-                int sd = KUL.Subeler.IndexOf(P.SubeId.ToString());
-                if (sd != -1)
+                int indx = KUL.Subeler.IndexOf(banka.SubeId.ToString());
+                if (indx != -1)
                 {
-                    ListBanka.Add(P);
+                    ListBanka.Add(banka);
                 }
             }
             // A search that finds nothing leaves the search bar open so the user can try again. An
@@ -114,8 +114,8 @@ namespace ObsaLor.Views.Bank
             // The edit key is the type and id joined as text, not added: Tur 270 with Id 15 gives
             // "27015", so BankIOPage gets 27015 and must split it the same way. Long ids can
             // overflow Convert.ToInt32 and throw.
-            string x = banka.Tur.ToString() + banka.Id.ToString();
-            var page = new BankIOPage(Convert.ToInt32(x));
+            string id = banka.Tur.ToString() + banka.Id.ToString();
+            var page = new BankIOPage(Convert.ToInt32(id));
             page.Disappearing += BankPageActive;
             Navigation.PushAsync(page);
         }
@@ -137,32 +137,32 @@ namespace ObsaLor.Views.Bank
             bool result = await DisplayAlert("Dikkat", "Seçilen Kaydı Silmek İstiyormusunuz?", "Evet", "Hayır");
             // Same type-then-id key as editing, parsed as Int64 here, so Delete receives e.g.
             // 27015 for Tur 270, Id 15.
-            var x = bnk.Tur.ToString() + bnk.Id.ToString();
+            var id = bnk.Tur.ToString() + bnk.Id.ToString();
             if (result == true)
             {
                 BankaDB _db = new BankaDB();
-                var r = await _db.Delete(Convert.ToInt64(x));
+                var r = await _db.Delete(Convert.ToInt64(id));
                 if (!r.sonuc)
                 {
                     await DisplayAlert("Hata", r.mesaj, "Tamam");
                     return;
                 }
-                string N = "";
-                N = N + "Türü        : " + bnk.Tur + System.Environment.NewLine;
-                N = N + "ID          : " + bnk.Id + System.Environment.NewLine;
-                N = N + "Fiş Türü    : " + bnk.IslemTuru + System.Environment.NewLine;
-                N = N + "Tarih       : " + bnk.Tarih.ToShortDateString() + System.Environment.NewLine;
-                N = N + "İşlem No    : " + bnk.BelgeNosu + System.Environment.NewLine;
-                N = N + "Belge No    : " + bnk.BelgeNosu + System.Environment.NewLine;
-                N = N + "Banka Id    : " + bnk.BankaId + System.Environment.NewLine;
-                N = N + "Ref. Id     : " + bnk.BankaId + System.Environment.NewLine;
-                N = N + "Cari Id     : " + bnk.CariId + System.Environment.NewLine;
-                N = N + "Açıklama    : " + bnk.Aciklama + System.Environment.NewLine;
-                N = N + "Tutar       : " + bnk.Tutar + System.Environment.NewLine;
-                N = N + "Tipi        : Banka İşlemi " + System.Environment.NewLine;
+                string Log = "";
+                Log = Log + "Türü        : " + bnk.Tur + System.Environment.NewLine;
+                Log = Log + "ID          : " + bnk.Id + System.Environment.NewLine;
+                Log = Log + "Fiş Türü    : " + bnk.IslemTuru + System.Environment.NewLine;
+                Log = Log + "Tarih       : " + bnk.Tarih.ToShortDateString() + System.Environment.NewLine;
+                Log = Log + "İşlem No    : " + bnk.BelgeNosu + System.Environment.NewLine;
+                Log = Log + "Belge No    : " + bnk.BelgeNosu + System.Environment.NewLine;
+                Log = Log + "Banka Id    : " + bnk.BankaId + System.Environment.NewLine;
+                Log = Log + "Ref. Id     : " + bnk.BankaId + System.Environment.NewLine;
+                Log = Log + "Cari Id     : " + bnk.CariId + System.Environment.NewLine;
+                Log = Log + "Açıklama    : " + bnk.Aciklama + System.Environment.NewLine;
+                Log = Log + "Tutar       : " + bnk.Tutar + System.Environment.NewLine;
+                Log = Log + "Tipi        : Banka İşlemi " + System.Environment.NewLine;
                 SilLog s = new SilLog{
                     Sistem="Banka İşleme", Islem="Silindi", Tur=bnk.Tur, Id=bnk.Id, Kod=bnk.BelgeNosu,
-                    Belge=bnk.BelgeNosu, Ad=bnk.IslemTuru, Notlar=N
+                    Belge=bnk.BelgeNosu, Ad=bnk.IslemTuru, Notlar=Log
                  };
                 // The log is written only after Delete reports success, so a failed delete leaves
                 // no log entry.
