@@ -119,15 +119,15 @@ namespace ObsaLor.Views.Cash
             {
                 // The customer label holds the id and the name joined by "||", as written by
                 // LoadData and CariSecGetir; only the part before it is read back.
-                string[] ss = txtCariHesap.Text.Split(new string[] { "||" }, StringSplitOptions.None);
-                cari = Convert.ToInt32(ss[0].ToString());
+                string[] bol = txtCariHesap.Text.Split(new string[] { "||" }, StringSplitOptions.None);
+                cari = Convert.ToInt32(bol[0]);
 
                 if (pckKasa.SelectedIndex != -1)
                 {
                     // The cash box id is found by matching the picker text against the loaded
                     // list, so two boxes with the same name resolve to the first one.
-                    List<Kasalar> u = new List<Kasalar>(kasalar.Where(grp => grp.a_adi == pckKasa.SelectedItem.ToString()));
-                    kasa = u[0].a_id;
+                    List<Kasalar> grup = new List<Kasalar>(kasalar.Where(grp => grp.a_adi == pckKasa.SelectedItem.ToString()));
+                    kasa = grup[0].a_id;
                 }
                 else
                 {
@@ -144,12 +144,10 @@ namespace ObsaLor.Views.Cash
                 LoadingPopupPage loaderPage = new LoadingPopupPage();
                 await Navigation.PushPopupAsync(loaderPage);
 
-                Kasa KsK = new Kasa();
-
-                KsK = new Kasa
+                Kasa kasaModel = new Kasa
                 {
-                    Id = Convert.ToInt32(txtId.Text.ToString()),
-                    Tur = Convert.ToInt32(txtTur.Text.ToString()),
+                    Id = Convert.ToInt32(txtId.Text),
+                    Tur = Convert.ToInt32(txtTur.Text),
                     KasaId = kasa,
                     CariId = cari,
                     Tarih = txtTarih.Date,
@@ -159,7 +157,7 @@ namespace ObsaLor.Views.Cash
                 };
 
                 KasaDB KasaDB = new KasaDB();
-                ApiRetval result = await KasaDB.Save(KsK);
+                ApiRetval result = await KasaDB.Save(kasaModel);
 
                 await Navigation.PopPopupAsync();
 
@@ -178,7 +176,7 @@ namespace ObsaLor.Views.Cash
                 }
                 else
                 {
-                    await DisplayAlert("Hata", result.mesaj.ToString(), "Tamam");
+                    await DisplayAlert("Hata", result.mesaj, "Tamam");
                     return;
                 }
             }

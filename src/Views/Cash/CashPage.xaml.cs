@@ -57,9 +57,9 @@ namespace ObsaLor.Views.Cash
 			await Navigation.PushPopupAsync(loader);
 
 			KasaDB ds = new KasaDB();
-            Kasa m =new Kasa();
-            m.CariAdi=kriter;
-			var data = await ds.Search(m);
+            Kasa kasaKriter =new Kasa();
+            kasaKriter.CariAdi=kriter;
+			var data = await ds.Search(kasaKriter);
             ListKasa.Clear();
 			foreach (var k in data)
             {
