@@ -117,11 +117,11 @@ namespace ObsaLor.Views.Check
 				await DisplayAlert("Hata", "Cari Hesap Boş Olamaz", "Tamam");
 				return;
 			}
-			// txtCariHesap holds "id||name", written at 47 and 169; the first part must parse as
-			// an int, so these three places must keep the same format.
+			// txtCariHesap holds "id||name", written by LoadData and CariSecGetir; the first part
+			// must parse as an int, so these three places must keep the same format.
 			string[] parts = txtCariHesap.Text.Split(new string[] { "||" }, StringSplitOptions.None);
-			cari = Convert.ToInt32(parts[0].ToString());
-			cariAdi = parts[1].ToString();
+			cari = Convert.ToInt32(parts[0]);
+			cariAdi = parts[1];
 			LoadingPopupPage loading = new LoadingPopupPage();
 			await Navigation.PushPopupAsync(loading, true);
 			CekSenetKart kart = new CekSenetKart()
@@ -157,7 +157,7 @@ namespace ObsaLor.Views.Check
 			}
 			else
 			{
-				await DisplayAlert("Hata", result.mesaj.ToString(), "Tamam");
+				await DisplayAlert("Hata", result.mesaj, "Tamam");
 			}
 		}
 

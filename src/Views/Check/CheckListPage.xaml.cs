@@ -29,7 +29,7 @@ namespace ObsaLor.Views.Check
         public async void btnSil_Clicked(object sender, EventArgs e)
         {
             MenuItem mi = (MenuItem)sender;
-            CekSenetKart bnk = (CekSenetKart)mi.CommandParameter;
+            CekSenetKart cek = (CekSenetKart)mi.CommandParameter;
             // Only the exact value "Evet" grants delete rights; any other value, including null,
             // is refused.
             if (General.KUL.Siler != "Evet")
@@ -41,11 +41,11 @@ namespace ObsaLor.Views.Check
             if (answer)
             {
                 CekSenetDB db = new CekSenetDB();
-                ApiRetval ret = await db.Delete(Convert.ToInt32(bnk.a_id));
+                ApiRetval ret = await db.Delete(cek.a_id);
                 if (!ret.sonuc) { await DisplayAlert("Hata", ret.mesaj, "Tamam"); return; }
                 // The row is removed locally only after the server reports success, so a failed
                 // delete leaves it on screen.
-                ListCek.Remove(bnk);
+                ListCek.Remove(cek);
             }
         }
         private async void LoadData(string kriter)
@@ -56,17 +56,17 @@ namespace ObsaLor.Views.Check
             CekSenetDB db = new CekSenetDB();
             CekSenetKart kart = new CekSenetKart();
             kart.a_cariAdi = kriter;
-            var autos = await db.Search(kart);
+            var cekler = await db.Search(kart);
             // Clears the shared collection before refilling it, so reloads after an edit replace
             // the rows rather than appending duplicates.
             ListCek.Clear();
-            foreach (CekSenetKart auto in autos)
+            foreach (CekSenetKart cek in cekler)
             {
                 // Keeps only cheques whose branch id, as a string, is in the user's branch list;
                 // an exact match is needed, so "12" does not match "120".
-                int ix = General.KUL.Subeler.IndexOf(auto.a_subeId.ToString());
+                int ix = General.KUL.Subeler.IndexOf(cek.a_subeId.ToString());
                 if (ix != -1)
-                    ListCek.Add(auto);
+                    ListCek.Add(cek);
             }
             // An empty result for a non-empty search keeps the search bar visible so the user can
             // change the text.
@@ -83,29 +83,27 @@ namespace ObsaLor.Views.Check
         }
         public void sbcAra_KeyPress(object sender, System.EventArgs e)
         {
-            {
-                LoadData((scbAra.Text ?? "").Replace("'", ""));
-                scbAra.IsVisible = false;
-            }
+            LoadData((scbAra.Text ?? "").Replace("'", ""));
+            scbAra.IsVisible = false;
         }
         public void btnEkle_Clicked(object sender, System.EventArgs e)
         {
-            CheckIOPage cwp = new CheckIOPage(0);
-            cwp.Disappearing += CashPageActive;
-            Navigation.PushAsync(cwp);
+            CheckIOPage page = new CheckIOPage(0);
+            page.Disappearing += CheckListPageActive;
+            Navigation.PushAsync(page);
         }
 
         public void btnDuzelt_Clicked(object sender, System.EventArgs e)
         {
             MenuItem mi = (MenuItem)sender;
-            CekSenetKart bnk = (CekSenetKart)mi.CommandParameter;
-            CheckIOPage cwp = new CheckIOPage(Convert.ToInt32(bnk.a_id));
+            CekSenetKart cek = (CekSenetKart)mi.CommandParameter;
+            CheckIOPage page = new CheckIOPage(cek.a_id);
             // Reloads the list when the edit page closes, reusing the current search text.
-            cwp.Disappearing += CashPageActive;
-            Navigation.PushAsync(cwp);
+            page.Disappearing += CheckListPageActive;
+            Navigation.PushAsync(page);
         }
 
-        private void CashPageActive(object sender, EventArgs e)
+        private void CheckListPageActive(object sender, EventArgs e)
         {
             LoadData(scbAra.Text);
         }
