@@ -22,8 +22,7 @@ namespace ObsaLor.Views.Customer
         public CustomerIOPage()
         {
             InitializeComponent();
-            int k = 0;
-            txtId.Text = k.ToString();
+            txtId.Text = "0";
             lblBorc.Text = "0";
             lblAlacak.Text = "0";
             lblBakiye.Text = "0";
@@ -43,8 +42,8 @@ namespace ObsaLor.Views.Customer
 
         async void FormInit(int Id)
         {
-            var dpg = new LoadingPopupPage();
-            await Navigation.PushPopupAsync(dpg, true);
+            var loadingPage = new LoadingPopupPage();
+            await Navigation.PushPopupAsync(loadingPage, true);
 
             CariDB manager = new CariDB();
             ulkeler = await manager.Ulkeler();
@@ -59,10 +58,10 @@ namespace ObsaLor.Views.Customer
             sehirler = await manager.Sehirler();
             // Initial cities are sorted by name, while a later country change lists them in source
             // order.
-            var ulkee = new List<Sehirler>(sehirler.Where(grp => grp.a_ulke == ulke).OrderBy(grp => grp.a_adi));
-            for (var i = 0; i < ulkee.Count; i++)
+            var ulkeSehirleri = new List<Sehirler>(sehirler.Where(grp => grp.a_ulke == ulke).OrderBy(grp => grp.a_adi));
+            for (var i = 0; i < ulkeSehirleri.Count; i++)
             {
-                pckSehir.Items.Add(ulkee[i].a_adi);
+                pckSehir.Items.Add(ulkeSehirleri[i].a_adi);
             }
             if (Id != 0)
             {
@@ -166,11 +165,11 @@ namespace ObsaLor.Views.Customer
                 return;
             }
             // A stored country id that is not in the loaded list leaves the country shown as it is.
-            var x = new List<Ulkeler>(ulkeler.Where(grp => grp.a_id == cari.FaturaUlke));
+            var secilenUlke = new List<Ulkeler>(ulkeler.Where(grp => grp.a_id == cari.FaturaUlke));
             // Setting the country raises pckUlke_SelectedIndexChange, which rebuilds the city list
             // for that country; the city is therefore selected last, after the list matches the
             // loaded country.
-            if (x.Count > 0) pckUlke.SelectedItem = x[0].a_adi;
+            if (secilenUlke.Count > 0) pckUlke.SelectedItem = secilenUlke[0].a_adi;
             txtId.Text = cari.Id.ToString();
             txtAdi.Text = cari.Adi;
             txtKod.Text = cari.Kod;
@@ -203,10 +202,10 @@ namespace ObsaLor.Views.Customer
             if (p.Items.Count == 0)
                 return;
             string ulke = p.SelectedItem.ToString();
-            var ulkee = new List<Sehirler>(sehirler.Where(grp => grp.a_ulke == ulke));
-            for (var i = 0; i < ulkee.Count; i++)
+            var ulkeSehirleri = new List<Sehirler>(sehirler.Where(grp => grp.a_ulke == ulke));
+            for (var i = 0; i < ulkeSehirleri.Count; i++)
             {
-                pckSehir.Items.Add(ulkee[i].a_adi);
+                pckSehir.Items.Add(ulkeSehirleri[i].a_adi);
             }
         }
 
@@ -222,19 +221,19 @@ namespace ObsaLor.Views.Customer
                 await DisplayAlert("Hata", "Cari Adı Boş Olamaz", "Tamam");
                 return;
             }
-            var dpg = new LoadingPopupPage();
-            await Navigation.PushPopupAsync(dpg, true);
+            var loadingPage = new LoadingPopupPage();
+            await Navigation.PushPopupAsync(loadingPage, true);
             //Edit ortamında ulke Ayarı
-            int outo = 0;
+            int ulkeId = 0;
             string osehir = "ESKİŞEHİR";
             try
             {
-                var x = new List<Ulkeler>(ulkeler.Where(grp => grp.a_adi == pckUlke.SelectedItem.ToString()));
-                outo = x[0].a_id;
+                var secilenUlke = new List<Ulkeler>(ulkeler.Where(grp => grp.a_adi == pckUlke.SelectedItem.ToString()));
+                ulkeId = secilenUlke[0].a_id;
             }
             catch (Exception)
             {
-                outo = 217;
+                ulkeId = 217;
             }
             // Without a selected city the default name above is saved.
             if (pckSehir.SelectedIndex != -1)
@@ -264,7 +263,7 @@ namespace ObsaLor.Views.Customer
                 c.FaturaPkod = txtFPostaKod.Text != "" ? txtFPostaKod.Text : "";
                 c.FaturaSehir = osehir;
                 c.FaturaTel = txtFTel.Text != "" ? txtFTel.Text : "";
-                c.FaturaUlke = outo;
+                c.FaturaUlke = ulkeId;
                 c.FaturaWeb = txtFWeb.Text != "" ? txtFWeb.Text : "";
                 // Kod is already checked as non-empty above, so the timestamp branch is reached
                 // only if that check changes; it strips dots, colons and spaces from the current
@@ -278,7 +277,7 @@ namespace ObsaLor.Views.Customer
                 // The loading popup must be removed before any alert, on both the failure and the
                 // success path.
                 await Navigation.PopPopupAsync(true);
-                await DisplayAlert("Bilgi", ex.Message.ToString(), "Tamam");
+                await DisplayAlert("Bilgi", ex.Message, "Tamam");
                 return;
             }
 
@@ -298,7 +297,7 @@ namespace ObsaLor.Views.Customer
             }
             else
             {
-                await DisplayAlert("Hata", result.mesaj.ToString(), "Tamam");
+                await DisplayAlert("Hata", result.mesaj, "Tamam");
             }
         }
     }

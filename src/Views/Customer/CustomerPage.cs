@@ -1,4 +1,3 @@
-#pragma warning disable
 using System;
 using System.Collections.Generic;
 using Android.App;
@@ -74,7 +73,7 @@ namespace ObsaLor.Views.Customer {
                     int subeIndex = General.KUL.Subeler.IndexOf(item.SubeId.ToString());
                     if (subeIndex != -1) { ListCariler.Add(item); }
                 } catch (Exception ex) {
-                    await DisplayAlert("", ex.Message.ToString(), "Tamam");
+                    await DisplayAlert("", ex.Message, "Tamam");
                 }
 
             }
@@ -136,8 +135,7 @@ namespace ObsaLor.Views.Customer {
                 silAciklama += "Gsm        : " + secilen.FaturaGsm + Environment.NewLine;
                 silAciklama += "Vergi No   : " + secilen.VergiNo + Environment.NewLine;
                 silAciklama += "Vergi D.   : " + secilen.VergiDairesi + Environment.NewLine;
-                SilLog silLog = new SilLog
-                    () {
+                SilLog silLog = new SilLog() {
                         Sistem = "Cari Kartı",
                         Islem = "Silindi",
                         Tur = 1,
@@ -171,4 +169,3 @@ namespace ObsaLor.Views.Customer {
         }
     }
 }
-#pragma warning restore
