@@ -25,8 +25,6 @@ namespace ObsaLor.Views.Inventory
             try
             {
                 var sdb = new StokDB();
-                var modell = new Stok();
-
                 var model = await sdb.Ekstre(Id);
                 // The list's ItemsSource binds to its own BindingContext, so the ledger rows go
                 // here.
@@ -35,7 +33,7 @@ namespace ObsaLor.Views.Inventory
             }
             catch (System.Exception x)
             {
-                await DisplayAlert("", x.Message.ToString(), "Tamam");
+                await DisplayAlert("", x.Message, "Tamam");
             }
             // Runs after both success and the alert, closing the loading popup either way.
             await Navigation.PopPopupAsync();

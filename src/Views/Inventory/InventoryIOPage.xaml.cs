@@ -48,17 +48,15 @@ namespace ObsaLor.Views.Inventory
             LoadingPopupPage p = new LoadingPopupPage();
             await Navigation.PushPopupAsync(p);
             StokDB manager = new StokDB();
-            List<Birimler> Birimler;
-            Birimler = await manager.Birimler();
-            for(int i = 0; i < Birimler.Count; i++)
+            List<Birimler> birimler = await manager.Birimler();
+            for(int i = 0; i < birimler.Count; i++)
             {
-                pckBirim.Items.Add(Birimler[i].a_adi);
+                pckBirim.Items.Add(birimler[i].a_adi);
             }
             gruplar = await manager.Gruplar(0);
-            List<Gruplar> grupsorgu = new List<Gruplar>();
             // Top-level groups are the rows with a_gid 0. Deeper levels are linked through a_gid,
             // a_gid1 and a_gid2, as the change handlers below show.
-            grupsorgu = gruplar.Where(grp => grp.a_gid == 0).OrderBy(grp => grp.a_adi).ToList();
+            List<Gruplar> grupsorgu = gruplar.Where(grp => grp.a_gid == 0).OrderBy(grp => grp.a_adi).ToList();
             for (int i = 0; i < grupsorgu.Count; i++)
             {
                 pckGrup1.Items.Add(grupsorgu[i].a_adi);
@@ -153,12 +151,10 @@ namespace ObsaLor.Views.Inventory
                 return;
             }
             var grup1 = grupsec.SelectedItem.ToString();
-            List<Gruplar> grup = new List<Gruplar>();
             // Groups are found by display name. If several rows share the name, the one with the
             // lowest a_gid is used as the parent.
-            grup = gruplar.Where(grp => grp.a_adi == grup1).OrderBy(grp => grp.a_gid).ToList();
-            List<Gruplar> grupsorgu = new List<Gruplar>();
-            grupsorgu = gruplar.Where(grp => grp.a_gid == grup[0].a_id && grp.a_gid1 == 0).OrderBy(grp => grp.a_adi).ToList();
+            List<Gruplar> grup = gruplar.Where(grp => grp.a_adi == grup1).OrderBy(grp => grp.a_gid).ToList();
+            List<Gruplar> grupsorgu = gruplar.Where(grp => grp.a_gid == grup[0].a_id && grp.a_gid1 == 0).OrderBy(grp => grp.a_adi).ToList();
             for (int i = 0; i < grupsorgu.Count; i++)
             {
                 pckGrup2.Items.Add(grupsorgu[i].a_adi);
@@ -178,12 +174,9 @@ namespace ObsaLor.Views.Inventory
             }
             var grupsorgu = pckGrup1.SelectedItem.ToString();
             var grupsorgu1 = grupsec.SelectedItem.ToString();
-            List<Gruplar> grup = new List<Gruplar>();
-            List<Gruplar> grup1 = new List<Gruplar>();
-            grup = gruplar.Where(grp => grp.a_adi == grupsorgu).OrderBy(grp => grp.a_gid).ToList();
-            grup1 = gruplar.Where(grp => grp.a_adi == grupsorgu1).OrderBy(grp => grp.a_gid1).ToList();
-            List<Gruplar> grupfnl = new List<Gruplar>();
-            grupfnl = gruplar.Where(grp => grp.a_gid == grup[0].a_id && grp.a_gid1 == grup1[0].a_id && grp.a_gid2 == 0).OrderBy(grp => grp.a_adi).ToList();
+            List<Gruplar> grup = gruplar.Where(grp => grp.a_adi == grupsorgu).OrderBy(grp => grp.a_gid).ToList();
+            List<Gruplar> grup1 = gruplar.Where(grp => grp.a_adi == grupsorgu1).OrderBy(grp => grp.a_gid1).ToList();
+            List<Gruplar> grupfnl = gruplar.Where(grp => grp.a_gid == grup[0].a_id && grp.a_gid1 == grup1[0].a_id && grp.a_gid2 == 0).OrderBy(grp => grp.a_adi).ToList();
             for (int i = 0; i < grupfnl.Count; i++)
             {
                 pckGrup3.Items.Add(grupfnl[i].a_adi);
@@ -204,14 +197,10 @@ namespace ObsaLor.Views.Inventory
             var grupsorgu1 = pckGrup2.SelectedItem.ToString();
             var grupsorgu2 = grupsec.SelectedItem.ToString();
 
-            List<Gruplar> grup = new List<Gruplar>();
-            List<Gruplar> grup1 = new List<Gruplar>();
-            List<Gruplar> grup2 = new List<Gruplar>();
-            grup = gruplar.Where(grp => grp.a_adi == grupsorgu).OrderBy(grp => grp.a_gid).ToList();
-            grup1 = gruplar.Where(grp => grp.a_adi == grupsorgu1).OrderBy(grp => grp.a_gid1).ToList();
-            grup2 = gruplar.Where(grp => grp.a_adi == grupsorgu2).OrderBy(grp => grp.a_gid).ToList();
-            List<Gruplar> grupfnl = new List<Gruplar>();
-            grupfnl = gruplar.Where(grp => grp.a_gid == grup[0].a_id && grp.a_gid1 == grup1[0].a_id && grp.a_gid2 == grup2[0].a_id).OrderBy(grp => grp.a_adi).ToList();
+            List<Gruplar> grup = gruplar.Where(grp => grp.a_adi == grupsorgu).OrderBy(grp => grp.a_gid).ToList();
+            List<Gruplar> grup1 = gruplar.Where(grp => grp.a_adi == grupsorgu1).OrderBy(grp => grp.a_gid1).ToList();
+            List<Gruplar> grup2 = gruplar.Where(grp => grp.a_adi == grupsorgu2).OrderBy(grp => grp.a_gid).ToList();
+            List<Gruplar> grupfnl = gruplar.Where(grp => grp.a_gid == grup[0].a_id && grp.a_gid1 == grup1[0].a_id && grp.a_gid2 == grup2[0].a_id).OrderBy(grp => grp.a_adi).ToList();
             for (int i = 0; i < grupfnl.Count; i++)
             {
                 pckGrup4.Items.Add(grupfnl[i].a_adi);
@@ -221,7 +210,7 @@ namespace ObsaLor.Views.Inventory
         {
             StokDB manager = new StokDB();
             var stk = await manager.Bring(Id);
-            if (string.IsNullOrEmpty(stk.Adi) && string.IsNullOrEmpty(stk.Adi))
+            if (string.IsNullOrEmpty(stk.Adi))
             {
                 await DisplayAlert("Hata", "İstenilen kayıt bulunamadı", "Tamam");
                 return;
@@ -252,13 +241,11 @@ namespace ObsaLor.Views.Inventory
             pckGrup2.SelectedItem = stk.Grup2;
             pckGrup3.SelectedItem = stk.Grup3;
             pckGrup4.SelectedItem = stk.Grup4;
-            List<Doviz> dvz = new List<Doviz>();
             // Maps the stored currency Id back to its code for display. The first match in
             // General.DovizList is used; an Id with no match (0 when none was chosen) leaves the
             // picker empty.
-            dvz = General.DovizList.Where(grp =>grp.Id== stk.AFiyatKurId).ToList();
+            List<Doviz> dvz = General.DovizList.Where(grp =>grp.Id== stk.AFiyatKurId).ToList();
             if (dvz.Count > 0) pckAFKurId.SelectedItem = dvz[0].Kod;
-            dvz = new List<Doviz>();
             dvz = General.DovizList.Where(grp => grp.Id == stk.SFiyatKurId).ToList();
             if (dvz.Count > 0) pckSFKurId.SelectedItem = dvz[0].Kod;
         }
@@ -321,16 +308,14 @@ namespace ObsaLor.Views.Inventory
             // A value of 0 is sent when no currency is chosen.
             int AFKurId = 0;
             int SFKurId = 0;
-            if ((pckAFKurId.SelectedIndex) != -1)
+            if (pckAFKurId.SelectedIndex != -1)
             {
-                List<Doviz> dvz = new List<Doviz>();
-                dvz = General.DovizList.Where(grp => grp.Kod == pckAFKurId.SelectedItem.ToString()).ToList();
+                List<Doviz> dvz = General.DovizList.Where(grp => grp.Kod == pckAFKurId.SelectedItem.ToString()).ToList();
                 AFKurId = dvz[0].Id;
             }
-            if ((pckSFKurId.SelectedIndex) != -1)
+            if (pckSFKurId.SelectedIndex != -1)
             {
-                List<Doviz> dvz = new List<Doviz>();
-                dvz = General.DovizList.Where(grp => grp.Kod == pckSFKurId.SelectedItem.ToString()).ToList();
+                List<Doviz> dvz = General.DovizList.Where(grp => grp.Kod == pckSFKurId.SelectedItem.ToString()).ToList();
                 SFKurId = dvz[0].Id;
             }
             LoadingPopupPage p = new LoadingPopupPage();
@@ -402,7 +387,7 @@ namespace ObsaLor.Views.Inventory
             catch (Exception ex)
             {
                 await Navigation.PopPopupAsync();
-                await DisplayAlert("Bilgi", ex.Message.ToString(), "Tamam");
+                await DisplayAlert("Bilgi", ex.Message, "Tamam");
                 return;
             }
             ApiRetval result;
@@ -431,7 +416,7 @@ namespace ObsaLor.Views.Inventory
             }
             else
             {
-                await DisplayAlert("Hata", result.mesaj.ToString(), "Tamam");
+                await DisplayAlert("Hata", result.mesaj, "Tamam");
             }
         }
 

@@ -84,8 +84,8 @@ namespace ObsaLor.Views.Inventory
         /// </summary>
         private async void FormInit(int Id)
         {
-            StokDB stb = new StokDB();
-            stk = await stb.Bring(Id);
+            StokDB stokDB = new StokDB();
+            stk = await stokDB.Bring(Id);
             txtKod.Text = stk.Kod;
             txtAdi.Text = stk.Adi;
             double Tutar = 0;
@@ -148,15 +148,14 @@ namespace ObsaLor.Views.Inventory
                 // added to the local cart.
                 spt.Sira = Convert.ToInt32(retVal.deger.ToString());
                 General.SepetList.Add(spt);
-                await Navigation.PopPopupAsync(); ;
-                var msgList = "";
-                msgList = spt.StokId.Kod + "|" + spt.StokId.Adi + "| 1 " + spt.StokId.Birim + " * " + spt.Tutar.ToString("N2") + "| Sepetinize Eklendi.";
-                LoadingOrderPage lpage = new LoadingOrderPage(msgList);
+                await Navigation.PopPopupAsync();
+                var mesaj = spt.StokId.Kod + "|" + spt.StokId.Adi + "| 1 " + spt.StokId.Birim + " * " + spt.Tutar.ToString("N2") + "| Sepetinize Eklendi.";
+                LoadingOrderPage lpage = new LoadingOrderPage(mesaj);
                 await Navigation.PushPopupAsync(lpage);
             }
             else
             {
-                await DisplayAlert("Hata", retVal.mesaj.ToString(), "Tamam");
+                await DisplayAlert("Hata", retVal.mesaj, "Tamam");
             }
         }
 
@@ -178,12 +177,12 @@ namespace ObsaLor.Views.Inventory
                 }
                 else
                 {
-                    await DisplayAlert("Hata", retVal.mesaj.ToString(), "Tamam");
+                    await DisplayAlert("Hata", retVal.mesaj, "Tamam");
                 }
             }
             catch (Exception ex)
             {
-                await DisplayAlert("Hata", ex.Message.ToString(), "Tamam");
+                await DisplayAlert("Hata", ex.Message, "Tamam");
             }
         }
     }

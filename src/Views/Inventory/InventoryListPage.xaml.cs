@@ -61,10 +61,10 @@ namespace ObsaLor.Views.Inventory
         {
             var loadingPopup = new Loading.LoadingPopupPage();
             await Navigation.PushPopupAsync(loadingPopup);
-            Services.StokDB newStok = new Services.StokDB();
+            Services.StokDB stokDB = new Services.StokDB();
             Models.Stok _stok = new Models.Stok();
             _stok.Adi = kriter;
-            var stokListe = await newStok.Search(_stok);
+            var stokListe = await stokDB.Search(_stok);
             await Navigation.PopPopupAsync();
             ListStoklar.Clear();
             foreach (var stokItem in stokListe)

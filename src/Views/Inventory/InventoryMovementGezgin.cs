@@ -49,11 +49,11 @@ namespace ObsaLor.Views.Inventory
             if (string.IsNullOrEmpty(((SearchBar)sender).Text)) return;
             var loadingPopup = new Loading.LoadingPopupPage();
             await Navigation.PushPopupAsync(loadingPopup);
-            Services.StokDB newStok = new Services.StokDB();
+            Services.StokDB stokDB = new Services.StokDB();
             Models.Stok _stok = new Models.Stok();
             // Single quotes are stripped from the search text before the query.
             _stok.Adi = ((SearchBar)sender).Text.Replace("'", "");
-            var stokListe = await newStok.Search(_stok, CaseInsensitive);
+            var stokListe = await stokDB.Search(_stok, CaseInsensitive);
             // The loading popup is closed before the results are copied in.
             await Navigation.PopPopupAsync();
             ListStoklar.Clear();

@@ -50,9 +50,9 @@ namespace ObsaLor.Views.Inventory
             LoadingPopupPage loadingPage = new LoadingPopupPage();
             await Navigation.PushPopupAsync(loadingPage);
             StokDB stokDB = new StokDB();
-            Stok cus = new Stok();
-            cus.Adi = kriter;
-            IEnumerable<Stok> result = await stokDB.Search(cus);
+            Stok search = new Stok();
+            search.Adi = kriter;
+            IEnumerable<Stok> result = await stokDB.Search(search);
             await Navigation.PopPopupAsync();
 
             ListStoklar.Clear();

@@ -7,15 +7,15 @@ namespace ObsaLor.Views.Inventory
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class InventoryStorePage : global::Rg.Plugins.Popup.Pages.PopupPage
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class InventoryStorePage : Rg.Plugins.Popup.Pages.PopupPage
     {
         public InventoryStorePage()
         {
             InitializeComponent();
         }
 
-        public InventoryStorePage(Int32 Idd)
+        public InventoryStorePage(int Idd)
         {
             InitializeComponent();
             // Async void, so the pop-up can appear before rows arrive; load errors surface only as
@@ -23,12 +23,11 @@ namespace ObsaLor.Views.Inventory
             LoadData(Idd);
         }
 
-        private async void LoadData(Int32 Id)
+        private async void LoadData(int Id)
         {
             try
             {
                 var stokServis = new StokDB();
-                var stokModel = new Stok();
                 var lst = await stokServis.Store(Id);
 
                 // The XAML sets ItemsSource to {Binding}, so this list itself becomes the rows.
@@ -42,7 +41,7 @@ namespace ObsaLor.Views.Inventory
             }
             catch (Exception ex)
             {
-                await DisplayAlert("", ex.Message.ToString(), "Tamam");
+                await DisplayAlert("", ex.Message, "Tamam");
             }
         }
 
