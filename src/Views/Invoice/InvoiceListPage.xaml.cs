@@ -50,17 +50,17 @@ namespace ObsaLor.Views.Invoice
 			if (e.SelectedItem == null)
 				return;
 
-			var selectedIRMaster = (WFMaster)e.SelectedItem;
+			var fMaster = (WFMaster)e.SelectedItem;
 			// An Id of 0 means the row has no stored record, so it is reported and the list is
 			// reloaded instead of opening a detail page.
-			if (selectedIRMaster.Id == 0)
+			if (fMaster.Id == 0)
 			{
 				DisplayAlert("Hata", "İstenilen belge bulunamadı", "Tamam");
 				LoadData("");
 				return;
 			}
 
-			Navigation.PushAsync(new OrderIOPage(selectedIRMaster.Id, 11));
+			Navigation.PushAsync(new OrderIOPage(fMaster.Id, 11));
 			// Clearing the selection lets the same row be tapped again; clearing re-enters this
 			// handler with null, which the guard above ignores.
 			lstFaturalar.SelectedItem = null;

@@ -9,19 +9,19 @@ namespace ObsaLor.Views.Loading
     {
 
         /// <summary>
-        /// Expects sd to hold at least four '|'-separated fields; fewer throws
-        /// IndexOutOfRangeException here, and a null sd throws on Split. Extra fields are ignored.
+        /// Expects mesaj to hold at least four '|'-separated fields; fewer throws
+        /// IndexOutOfRangeException here, and a null mesaj throws on Split. Extra fields are ignored.
         /// </summary>
-        public LoadingOrderPage(string sd)
+        public LoadingOrderPage(string mesaj)
         {
 
             InitializeComponent();
 
-            string[] a = sd.Split(Convert.ToChar("|"));
-            lblStok.Text = a[0].ToString();
-            lblStok1.Text = a[1].ToString();
-            lblStok2.Text = a[2].ToString();
-            lblStok3.Text = a[3].ToString();
+            string[] satirlar = mesaj.Split('|');
+            lblStok.Text = satirlar[0];
+            lblStok1.Text = satirlar[1];
+            lblStok2.Text = satirlar[2];
+            lblStok3.Text = satirlar[3];
 
         }
 

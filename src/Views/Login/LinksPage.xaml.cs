@@ -24,15 +24,13 @@ namespace ObsaLor.Views.Login
 
                 using (StreamReader streamReader = new StreamReader(fileName))
                 {
-                    string text = streamReader.ReadToEnd();
-                    txtApi.Text = text;
+                    txtApi.Text = streamReader.ReadToEnd();
                 }
                 fileName = Path.Combine(dir, "conn.txt");
 
                 using (StreamReader streamReader = new StreamReader(fileName))
                 {
-                    string text = streamReader.ReadToEnd();
-                    txtApi2.Text = text;
+                    txtApi2.Text = streamReader.ReadToEnd();
                 }
 
                 // Demo mode is signalled only by demo.txt being readable. Its contents are
@@ -42,7 +40,6 @@ namespace ObsaLor.Views.Login
                 {
                     using (StreamReader streamReader = new StreamReader(fileName))
                     {
-                        string text = streamReader.ReadToEnd();
                         swctDemo.IsToggled = true;
                     }
                 }

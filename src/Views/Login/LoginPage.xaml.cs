@@ -31,16 +31,15 @@ namespace ObsaLor.Views.Login
 
                 using (StreamReader sr = new StreamReader(destinationFile))
                 {
-                    string yazi = sr.ReadToEnd();
-                    deger = yazi;
+                    deger = sr.ReadToEnd();
                 }
-                string[] arrlocal = deger.Split(Convert.ToChar("|"));
+                string[] arrlocal = deger.Split('|');
 
-                pckTur.SelectedIndex = Convert.ToInt32(arrlocal[0].ToString());
-                txtKod.Text = arrlocal[1].ToString();
+                pckTur.SelectedIndex = Convert.ToInt32(arrlocal[0]);
+                txtKod.Text = arrlocal[1];
                 // The password is kept in the device's secure storage; only the demo sign-in that
                 // LinksPage writes has it in the file.
-                txtSifre.Text = arrlocal[2] != "" ? arrlocal[2].ToString() : SecureStorage.GetAsync("rememberme").Result;
+                txtSifre.Text = arrlocal[2] != "" ? arrlocal[2] : SecureStorage.GetAsync("rememberme").Result;
                 swctBeniHatirla.IsToggled = true;
             }
             catch (Exception)
@@ -55,8 +54,7 @@ namespace ObsaLor.Views.Login
 
                 using (StreamReader sr = new StreamReader(destinationFile))
                 {
-                    string yazi = sr.ReadToEnd();
-                    deger = yazi;
+                    deger = sr.ReadToEnd();
                 }
 
                 General.WebApiAdress = General.DemoWebApiAdress;
@@ -110,8 +108,7 @@ namespace ObsaLor.Views.Login
 
                 using (StreamReader sr = new StreamReader(destinationFile))
                 {
-                    string yazi = sr.ReadToEnd();
-                    deger = yazi;
+                    deger = sr.ReadToEnd();
                 }
 
                 General.WebApiAdress = General.DemoWebApiAdress;
@@ -132,8 +129,7 @@ namespace ObsaLor.Views.Login
 
                             using (StreamReader sr = new StreamReader(destinationFile))
                             {
-                                string yazi = sr.ReadToEnd();
-                                deger = yazi;
+                                deger = sr.ReadToEnd();
                             }
 
                             General.WebApiAdress = deger;
@@ -158,8 +154,7 @@ namespace ObsaLor.Views.Login
 
                             using (StreamReader sr = new StreamReader(destinationFile))
                             {
-                                string yazi = sr.ReadToEnd();
-                                deger = yazi;
+                                deger = sr.ReadToEnd();
                             }
                             General.WebApiAdress = deger;
                             bagtur = "1";
@@ -178,18 +173,15 @@ namespace ObsaLor.Views.Login
 
             }
 
-            LoadingPopupPage loa;
-
             try
             {
-                loa = new LoadingPopupPage();
-                await PopupNavigation.Instance.PushAsync(loa);
+                await PopupNavigation.Instance.PushAsync(new LoadingPopupPage());
 
             }
-            catch (Exception lop)
+            catch (Exception ex)
             {
 
-                await DisplayAlert("Hata", lop.ToString(), "Tamam");
+                await DisplayAlert("Hata", ex.ToString(), "Tamam");
             }
 
             var user = new Kullanici
@@ -201,7 +193,7 @@ namespace ObsaLor.Views.Login
                 Sifre = txtSifre.Text.Replace("'", "")
             };
 
-            var manager = new ObsaLor.Services.KullaniciDB();
+            var manager = new KullaniciDB();
             var result = await manager.Login(user);
 
 
@@ -222,9 +214,9 @@ namespace ObsaLor.Views.Login
                     General.SepetList = new List<Models.Sepet>();
                     SepetDB SepetManager = new SepetDB();
                     General.PDA = General.KUL.Id + "-" + General.KUL.Ad;
-                    var ss = await SepetManager.Bring(General.PDA);
+                    var sepetler = await SepetManager.Bring(General.PDA);
                     General.SepetList.Clear();
-                    foreach (Sepet item in ss)
+                    foreach (Sepet item in sepetler)
                     {
                         General.SepetList.Add(item);
                     }
@@ -242,9 +234,9 @@ namespace ObsaLor.Views.Login
 
                     General.DovizList = new List<Models.Doviz>();
                     DovizDB DovizManager = new DovizDB();
-                    var dd = await DovizManager.List();
+                    var dovizler = await DovizManager.List();
                     General.DovizList.Clear();
-                    foreach (Doviz item in dd)
+                    foreach (Doviz item in dovizler)
                     {
                         General.DovizList.Add(item);
                     }
