@@ -93,25 +93,22 @@ namespace ObsaLor.Views.Order
             await Navigation.PushPopupAsync(pageLoading);
 
 
-            var ss = new SiparisDB();
-            IEnumerable<WSMaster> ttx;
-            WSMaster ws = new WSMaster();
-            var gr = await ss.Bring(Idd);
-            ttx = gr;
+            var db = new SiparisDB();
+            IEnumerable<WSMaster> siparisler = await db.Bring(Idd);
 
             ListSiparis.Clear();
 
-            foreach (var n in ttx)
+            foreach (var master in siparisler)
             {
                 // The last master row wins: with several rows, the header labels and the mail key
                 // reflect only the final one, while detail lines from all rows accumulate. Key
                 // format is "<Idd>|<CariId>", e.g. 42|7.
-                SiparisCariId = Idd.ToString() + "|" + n.CariId.ToString();
-                txtTarih.Text = n.Tarih.ToString("dd/MM/yyyy");
-                txtCari.Text = n.CariAdi;
-                lblTutar.Text = n.Tutar.ToString("N2");
-                foreach (WSDetay i in n.detays)
-                    ListSiparis.Add(i);
+                SiparisCariId = Idd.ToString() + "|" + master.CariId.ToString();
+                txtTarih.Text = master.Tarih.ToString("dd/MM/yyyy");
+                txtCari.Text = master.CariAdi;
+                lblTutar.Text = master.Tutar.ToString("N2");
+                foreach (WSDetay detay in master.detays)
+                    ListSiparis.Add(detay);
             }
 
             // Set after filling so the list binds to the populated collection.
@@ -125,22 +122,19 @@ namespace ObsaLor.Views.Order
             await Navigation.PushPopupAsync(pageLoading);
 
 
-            var ss = new FaturaDB();
-            IEnumerable<WFMaster> ttx;
-            WFMaster ws = new WFMaster();
-            var gr = await ss.Bring(Idd);
-            ttx = gr;
+            var db = new FaturaDB();
+            IEnumerable<WFMaster> faturalar = await db.Bring(Idd);
 
             ListFatura.Clear();
 
-            foreach (var n in ttx)
+            foreach (var master in faturalar)
             {
-                SiparisCariId = Idd.ToString() + "|" + n.CariId.ToString();
-                txtTarih.Text = n.Tarih.ToString("dd/MM/yyyy");
-                txtCari.Text = n.CariAdi;
-                lblTutar.Text = n.Tutar.ToString("N2");
-                foreach (WFDetay i in n.detays)
-                    ListFatura.Add(i);
+                SiparisCariId = Idd.ToString() + "|" + master.CariId.ToString();
+                txtTarih.Text = master.Tarih.ToString("dd/MM/yyyy");
+                txtCari.Text = master.CariAdi;
+                lblTutar.Text = master.Tutar.ToString("N2");
+                foreach (WFDetay detay in master.detays)
+                    ListFatura.Add(detay);
             }
 
 

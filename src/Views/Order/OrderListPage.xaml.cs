@@ -43,25 +43,25 @@ namespace ObsaLor.Views.Order
             // Clearing SelectedItem below raises this event again with null; returning here keeps
             // that from reopening the order.
             if (e.SelectedItem == null) return;
-            var l = (WSMaster)e.SelectedItem;
-            if (l.Id == 0)
+            var siparis = (WSMaster)e.SelectedItem;
+            if (siparis.Id == 0)
             {
                 DisplayAlert("Hata","İstenilen belge bulunamadı","Tamam");
                 LoadData("");
                 return;
             }
-            Navigation.PushAsync(new OrderIOPage(l.Id,33));
+            Navigation.PushAsync(new OrderIOPage(siparis.Id,33));
             lstSiparis.SelectedItem = null;
         }
 
         private async void LoadData(string kriter)
         {
             await Navigation.PushPopupAsync(new LoadingPopupPage());
-            SiparisDB Siparisler = new SiparisDB();
-            var asd = new WSMaster();
-            asd.CariAdi = kriter;
-            asd.Pda = General.PDA;
-            var Liste = await Siparisler.Search(asd);
+            SiparisDB siparisDB = new SiparisDB();
+            var sMaster = new WSMaster();
+            sMaster.CariAdi = kriter;
+            sMaster.Pda = General.PDA;
+            var Liste = await siparisDB.Search(sMaster);
             ListSiparis.Clear();
             foreach (var item in Liste)
             {
@@ -87,7 +87,7 @@ namespace ObsaLor.Views.Order
         public async void btnSil_Clicked(object sender, EventArgs e)
         {
             var menuitem = (MenuItem)sender;
-            var stok = (WSMaster)menuitem.CommandParameter;
+            var siparis = (WSMaster)menuitem.CommandParameter;
             // Only a user whose Siler value is exactly "Evet" may delete; any other value,
             // including null, is refused.
             if (General.KUL.Siler != "Evet")
@@ -98,8 +98,8 @@ namespace ObsaLor.Views.Order
             if (await DisplayAlert("Dikkat", "Seçilen Kaydı Silmek İstiyormusunuz?", "Evet", "Hayır"))
             {
                 await Navigation.PushPopupAsync(new LoadingPopupPage());
-                SiparisDB Siparisler = new SiparisDB();
-                var result = await Siparisler.Delete(stok.SiparisId);
+                SiparisDB siparisDB = new SiparisDB();
+                var result = await siparisDB.Delete(siparis.SiparisId);
                 // The loading popup is closed before any error alert so the alert is not hidden
                 // behind it.
                 await Navigation.PopPopupAsync();
@@ -109,7 +109,7 @@ namespace ObsaLor.Views.Order
                 }
                 else
                 {
-                    ListSiparis.Remove(stok);
+                    ListSiparis.Remove(siparis);
                 }
             }
         }

@@ -57,12 +57,12 @@ namespace ObsaLor.Views.Order
 
 			Sepet seçilen = (Sepet)e.SelectedItem;
 
-			InventoryListIOPage message = new InventoryListIOPage(seçilen);
+			InventoryListIOPage page = new InventoryListIOPage(seçilen);
 
 			// The cart is reloaded when the edit popup closes, so quantity changes made there show
 			// up in the totals.
-			message.Disappearing += SepetYenile;
-			await Navigation.PushPopupAsync(message);
+			page.Disappearing += SepetYenile;
+			await Navigation.PushPopupAsync(page);
 			LoadData();
 		}
 		private void SepetYenile(object sender, EventArgs e)
@@ -200,7 +200,7 @@ namespace ObsaLor.Views.Order
 			else
 			{
 				double ara = 0;
-				double ısk = 0;
+				double tutar = 0;
 				double kdv = 0;
 				double ısk_tutar = 0;
 				double kur_ = 1;
@@ -209,19 +209,18 @@ namespace ObsaLor.Views.Order
 				{
 					for (int i = 0; i < General.SepetList.Count; i++)
 					{
-						Sepet sptx = (Sepet)General.SepetList[i];
+						Sepet sptx = General.SepetList[i];
 						// An exchange rate is looked up only while the cart has no customer;
 						// otherwise kur_ stays 1. An item with no matching currency takes 1.
 						if (General.SepetList[0].CariId == 0)
 						{
-							List<Doviz> sda = new List<Doviz>(General.DovizList.Where(grp => grp.Id == sptx.StokId.SFiyatKurId));
-							kur_ = sda.Count > 0 ? sda[0].Kur : 1;
+							List<Doviz> dvz = new List<Doviz>(General.DovizList.Where(grp => grp.Id == sptx.StokId.SFiyatKurId));
+							kur_ = dvz.Count > 0 ? dvz[0].Kur : 1;
 						}
 
-						double fiyat_ = sptx.Fiyat;
 						// Fiyat includes sales tax, so this strips it to get the net unit price.
 						// For example, 118 with KdvSatis 18 gives 100.
-						fiyat_ = (sptx.Fiyat / (1 + sptx.StokId.KdvSatis / 100));
+						double fiyat_ = (sptx.Fiyat / (1 + sptx.StokId.KdvSatis / 100));
 						// IskontoY is kept as a fraction so the '{0:0%}' format shows 10 as 10%.
 						sptx.IskontoY = sptx.Iskonto / 100d;
 						ısk_tutar += (fiyat_ * kur_ * sptx.Iskonto * sptx.Miktar) / 100;
@@ -232,17 +231,17 @@ namespace ObsaLor.Views.Order
 						fiyat_ = (fiyat_ - ((fiyat_ * sptx.Iskonto) / 100)); //indirim
 
 						kdv += ((fiyat_ * kur_) * ((sptx.StokId.KdvSatis) / 100)) * sptx.Miktar;
-						ısk += ((fiyat_ * kur_) * (1 + (sptx.StokId.KdvSatis) / 100)) * sptx.Miktar;
+						tutar += ((fiyat_ * kur_) * (1 + (sptx.StokId.KdvSatis) / 100)) * sptx.Miktar;
 						// The line total is discounted net price × rate × (1 + tax) × quantity.
 						// For example, 90 × 1 × 1.18 × 2 = 212.4. Each line's total is added to
-						// the same sum as ısk above, so lblTutar equals the sum of the rows shown.
+						// the same sum as tutar above, so lblTutar equals the sum of the rows shown.
 						sptx.IskTutar = ((fiyat_ * kur_) * (1 + (sptx.StokId.KdvSatis) / 100)) * sptx.Miktar;
 						sptx.FiyatG = sptx.Fiyat * kur_;
 					}
 				}
 				catch (System.Exception ex)
 				{
-					await DisplayAlert("Hata", ex.Message.ToString(), "Tamam");
+					await DisplayAlert("Hata", ex.Message, "Tamam");
 					sl_Liste.IsVisible = false;
 					sl_Cari.IsVisible = false;
 					sl_Tutar.IsVisible = false;
@@ -255,7 +254,7 @@ namespace ObsaLor.Views.Order
 					lblAra.Text = ara.ToString("C");
 					lblIsk.Text = ısk_tutar.ToString("C");
 					lblKdv.Text = kdv.ToString("C");
-					lblTutar.Text = ısk.ToString("C");
+					lblTutar.Text = tutar.ToString("C");
 
 					sl_Tutar.IsVisible = true;
 					sl_Liste.IsVisible = true;
@@ -270,28 +269,28 @@ namespace ObsaLor.Views.Order
 				}
 				catch (System.Exception ex)
 				{
-					await DisplayAlert("Hata", ex.Message.ToString(), "Tamam");
+					await DisplayAlert("Hata", ex.Message, "Tamam");
 					return;
 				}
 			}
 		}
 		public async void btnCari_Clicked(object sender, EventArgs e)
 		{
-			var message = new CustomerHelpPage();
-			message.Disappearing += CariSecGetir;
-			await Navigation.PushPopupAsync(message);
+			var page = new CustomerHelpPage();
+			page.Disappearing += CariSecGetir;
+			await Navigation.PushPopupAsync(page);
 		}
 		public async void CariSecGetir(object sender, EventArgs e)
 		{
-			var Page = (CustomerHelpPage)sender;
+			var helpPage = (CustomerHelpPage)sender;
 			// An empty name means the picker closed without a choice, so the customer label is
 			// cleared.
-			if (!string.IsNullOrEmpty(Page.donCari.Adi))
+			if (!string.IsNullOrEmpty(helpPage.donCari.Adi))
 			{
-				txtCariHesap.Text = Page.donCari.Id.ToString() + "||" + Page.donCari.Adi;
+				txtCariHesap.Text = helpPage.donCari.Id.ToString() + "||" + helpPage.donCari.Adi;
 				// The customer is stored on the server cart first. The page reloads only on
 				// success, so SepetList[0].CariId reflects the server state.
-				string Params = General.PDA + "|" + Page.donCari.Id + "|" + General.KUL.Id;
+				string Params = General.PDA + "|" + helpPage.donCari.Id + "|" + General.KUL.Id;
 				SepetDB sdb = new SepetDB();
 				ApiRetval sonuc = await sdb.Customer(Params);
 				if (!sonuc.sonuc)
