@@ -1,5 +1,3 @@
-using System;
-
 namespace ObsaLor.Models
 {
     using System;
