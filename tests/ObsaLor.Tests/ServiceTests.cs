@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ObsaLor.Tests
 {
-    /// <summary>The rules the jobs rest on, through the app's service classes against the server.</summary>
+    /// <summary>The rules the pages rest on, through the app's service classes against the server.</summary>
     public class ServiceTests : AppTest
     {
         public ServiceTests() => General.WebApiAdress = Address;
